@@ -9,7 +9,7 @@ namespace Cytera.Mesa.ConfigurationStore
 	/// Hierarchical store addressed by '/'-separated paths. The parameterless overloads act on
 	/// RootPath.
 	/// </summary>
-	public abstract class ConfigurationStore
+	public abstract class ConfigurationStore : IConfigurationStore
 	{
 		public const char PathElementDelimiterChar = '/';
 		public const string PathElementDelimiter = "/";
@@ -277,6 +277,11 @@ namespace Cytera.Mesa.ConfigurationStore
 		/// <param name="path">The path to search for.</param>
 		/// <returns>True if the path exists, false if not.</returns>
 		public abstract bool PathExists(string path);
+
+		/// <summary>Gets the store of the configuration node at the specified path.</summary>
+		/// <param name="path">The configuration node's path.</param>
+		/// <returns>The store whose RootPath is that node.</returns>
+		public abstract IConfigurationStore GetBranch(string path);
 
 
 		/// <summary>Registers an event handler with the configuration node at the specified

@@ -4,7 +4,6 @@ using Cytera.Mesa.Util;
 using Cytera.Mesa.Gui.DataReference;
 using System.Drawing;
 using System.Windows.Forms;
-using Cytera.Mesa.Gui.Drawing;
 
 namespace Cytera.Mesa.Gui {
   /// <summary>

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using Cytera.Mesa.Gui.Util.Win32;
+using static Cytera.Mesa.Gui.Util.Win32;
 
 namespace Cytera.Mesa.Gui
 {

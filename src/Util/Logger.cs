@@ -11,14 +11,12 @@ namespace Cytera.Mesa.Util {
         private static Logger __Instance;
 
         /// <summary>
-        /// The new logger is built before the old one is closed, so console output is redirected to
-        /// the new file before the old stream closes.
+        /// The old logger is closed before the new one is built, so its file is released and the
+        /// same path can be opened again.
         /// </summary>
         public static void Init(string logFilePath, int maxLogFiles, string logFileNamePattern) {
-            Logger tmpLogger = __Instance;
+            if (__Instance != null) __Instance.Close();
             __Instance = new Logger(logFilePath, maxLogFiles, logFileNamePattern);
-
-            if (tmpLogger != null) tmpLogger.Close();
         }
 
         #endregion

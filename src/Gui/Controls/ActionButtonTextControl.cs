@@ -7,7 +7,7 @@ namespace Cytera.Mesa.Gui.Controls
     using System.Runtime.CompilerServices;
     
     using Cytera.Mesa.Gui.Util;
-    using Cytera.Mesa.Gui.Util.Win32;
+    using static Cytera.Mesa.Gui.Util.Win32;
 
     /// <summary>
     /// Text field with a square action button docked inside it; the button's mouse, click and

@@ -5,7 +5,7 @@ namespace Cytera.Mesa.Gui.Controls
     using System.Drawing;
     using System.Windows.Forms;
     using System.ComponentModel;
-    using Cytera.Mesa.Gui.Util.Win32;
+    using static Cytera.Mesa.Gui.Util.Win32;
 
 
     /// <summary>

@@ -1,6 +1,5 @@
 namespace Cytera.Mesa.Gui.Controls {
     using System.Windows.Forms;
-    using Cytera.Mesa.Gui.Event;
     using System.ComponentModel;
 
     public class FolderBrowserTextControl : AbstractBrowserTextControl {

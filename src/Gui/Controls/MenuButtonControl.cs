@@ -5,7 +5,6 @@ namespace Cytera.Mesa.Gui.Controls
 	using System.Windows.Forms;
 
 	using Cytera.Mesa;
-	using Cytera.Mesa.Base;
 	using Cytera.Mesa.Gui;
 
 	/// <summary>

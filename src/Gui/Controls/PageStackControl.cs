@@ -10,7 +10,6 @@ namespace Cytera.Mesa.Gui.Controls
 	using System.ComponentModel.Design;
 
 	using Cytera.Mesa;
-	using Cytera.Mesa.Base;
 	using Cytera.Mesa.Gui;
 	using Cytera.Mesa.Gui.Controls;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Cytera.Mesa.Gui.Action.Display;
 using Cytera.Mesa.Gui.Util;
 
 namespace Cytera.Mesa.Gui.Controls

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
-using Cytera.Mesa.Logic.Util;
 using Cytera.Mesa.Gui.Util;
 
 namespace Cytera.Mesa.Gui.DataContainer

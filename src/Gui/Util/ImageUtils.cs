@@ -7,7 +7,6 @@ using System.Reflection;
 using Cytera.Mesa;
 using Cytera.Mesa.Util;
 
-using Cytera.Mesa.Gui.Util.Forms;
 using System.Windows.Forms;
 
 namespace Cytera.Mesa.Gui.Util

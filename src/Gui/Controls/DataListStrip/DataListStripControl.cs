@@ -3,7 +3,6 @@ namespace Cytera.Mesa.Gui.Controls.DataListStrip
 	using System;
 	using System.ComponentModel;
 
-	using Cytera.Mesa.Gui.Data.Strip;
 	using Cytera.Mesa.Gui.DataReference.Collections;
 
 	/// <summary>

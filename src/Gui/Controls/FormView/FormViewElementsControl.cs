@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Cytera.Mesa.Gui.Util;
-using Cytera.Mesa.Gui.Util.Win32;
+using static Cytera.Mesa.Gui.Util.Win32;
 
 namespace Cytera.Mesa.Gui.Controls.FormView
 {

@@ -7,7 +7,7 @@ using System.Drawing;
 using System.ComponentModel;
 
 using Cytera.Mesa.Gui.Util;
-using Cytera.Mesa.Gui.Util.Win32;
+using static Cytera.Mesa.Gui.Util.Win32;
 
 #endregion
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Cytera.Mesa.Gui.Persistence;
 
 namespace Cytera.Mesa.Gui.Controls.Perspective {
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Cytera.Mesa.Gui.Controls.Strip;
-using Cytera.Mesa.Gui.Controls.Layout;
 
 namespace Cytera.Mesa.Gui.Controls.Perspective {
   public class PaneStripControl : StripControl {

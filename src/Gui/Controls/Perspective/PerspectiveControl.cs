@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Cytera.Mesa.Gui.Util;
-using Cytera.Mesa.Gui.Util.Win32;
+using static Cytera.Mesa.Gui.Util.Win32;
 
 #endregion
 

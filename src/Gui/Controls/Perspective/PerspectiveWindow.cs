@@ -5,10 +5,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Cytera.Mesa.Gui.Controls;
-using Cytera.Mesa.Gui.Controls.Browser;
-using Cytera.Mesa.Gui.Event;
 using Cytera.Mesa.Gui.Util;
-using Cytera.Mesa.Gui.Util.Win32;
+using static Cytera.Mesa.Gui.Util.Win32;
 
 namespace Cytera.Mesa.Gui.Controls.Perspective {
 	public class PerspectiveWindow : WindowForm {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Cytera.Mesa.Gui.Controls.Design;
 using Cytera.Mesa.Util;
 
 namespace Cytera.Mesa.Gui.Controls.FormView.Pluggable

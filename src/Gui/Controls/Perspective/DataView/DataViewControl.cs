@@ -5,7 +5,6 @@ namespace Cytera.Mesa.Gui.Controls.Perspective.DataView
 
 	using Cytera.Mesa.Gui.Controls;
 	using Cytera.Mesa.Gui.DataReference.Collections;
-	using Cytera.Mesa.Gui.Perspective.DataView;
 	using Cytera.Mesa.Gui.Util;
 	
 	/// <summary>

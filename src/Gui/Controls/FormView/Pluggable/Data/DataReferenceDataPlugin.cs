@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 
-using Cytera.Mesa.Gui.Controls.Design;
 using Cytera.Mesa.Gui.DataReference;
 using Cytera.Mesa.Util;
 
