@@ -247,7 +247,7 @@ namespace Cytera.Mesa.Gui.Controls
                 IDictionary pixelMap = new Hashtable(itemCount);
                 int remainingPixels = 0;
 
-                if (container.SpringDivisionMode == SpringDivisionMode.Weighted)
+                if (container.SpringDivisionMode == SpringDivisionMode.Even)
                 {
                     int startingItemCount;
                     do
