@@ -191,6 +191,8 @@ namespace Cytera.Mesa.Gui.Action {
 
         private void BindToActionModel(ActionModel actionModel) {
             if (actionModel.Action.Checkable) {
+                // Removing first keeps the handler bound once when SetIndex inserts the element again.
+                actionModel.CheckedChanged -= ActionModel_CheckedChanged;
                 actionModel.CheckedChanged += ActionModel_CheckedChanged;
                 if (actionModel.Checked) {
                     // An action added while already checked takes over as the group's checked
@@ -250,8 +252,8 @@ namespace Cytera.Mesa.Gui.Action {
 
             public void SetIndex(IActionGroupElement element, int newIndex) {
                 // Removes through InnerList so no removed event fires and the element stays bound
-                // while it is moved; the insert after it still raises an inserted event, which
-                // binds again.
+                // while it is moved; the insert after it still raises an inserted event, whose
+                // binding replaces the one already there.
                 InnerList.Remove(element);
                 // newIndex counts positions after the removal, and List.Insert throws if it is
                 // past the end.

@@ -23,7 +23,7 @@ namespace Cytera.Mesa.Gui.Action.Handle
 			// Throws if the action is null, since the dictionary does not accept null keys.
 			IActionStrategy strategy = GetActionStrategy(actionRequest.Action);
 			if(strategy != null)
-				return strategy(actionRequest);
+				return strategy.Invoke(actionRequest);
 			// Returned when no strategy is bound, so callers can fall back to other handlers.
 			return ActionResponse.NotHandled;			
 		}

@@ -77,6 +77,8 @@ namespace Cytera.Mesa.Gui.Action.State.Formula.Parser {
             Token lastToken = (Token)operatorStack.Peek();
             if (lastToken.TokenType == TokenType.OpenParen) {
               operatorStack.Pop();
+              // A "not" before the "(" applies to the closed group.
+              ProcessNotOperator(operandStack, operatorStack);
             } else {
               // A pending "not" is applied to the last operand first; only when none is pending is
               // a binary operator reduced.
