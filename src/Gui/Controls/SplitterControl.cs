@@ -401,14 +401,14 @@ namespace Cytera.Mesa.Gui.Controls
 			}
 			if (orientation == Orientation.Vertical)
 			{
-				Width = _Thickness;
+				Height = _Thickness;
 				stripControl.SetWidthSpring(this, true);
 				stripControl.SetHeightSpring(this, false);
 				Cursor = Cursors.HSplit;
 			}
 			else
 			{
-				Height = _Thickness;
+				Width = _Thickness;
 				stripControl.SetWidthSpring(this, false);
 				stripControl.SetHeightSpring(this, true);
 				Cursor = Cursors.VSplit;

@@ -464,9 +464,8 @@ namespace Cytera.Mesa.Gui.Controls
             if (_StripControl.VirtualControls.Count > 0)
             {
                 // Repaints the whole strip when virtual items are present, so hidden or moved ones
-                // leave no marks behind. Bounds is in parent coordinates, so the area is shifted
-                // by the strip's location.
-                _StripControl.Invalidate(_StripControl.Bounds, false); //Invalidates the whole control to avoid residue on the screen after changing items visibility
+                // leave no marks behind.
+                _StripControl.Invalidate(_StripControl.ClientRectangle, false); //Invalidates the whole control to avoid residue on the screen after changing items visibility
             }
 
             // Always false, so the parent is never asked to lay itself out again.

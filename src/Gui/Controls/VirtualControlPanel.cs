@@ -276,6 +276,38 @@ namespace Cytera.Mesa.Gui.Controls
 			if (!handledByVirtualControl) { base.OnMouseMove(e); }
 		}
 		
+		protected override void OnMouseHover(EventArgs e)
+		{
+			if (this.Disposing || this.IsDisposed) { return; }
+			
+			foreach (VirtualControl virtualControl in this.VirtualControls)
+			{
+				if (virtualControl.Visible && virtualControl.Enabled && virtualControl.AcceptMouseHover && this.IsVirtualControlMouseEventTarget(virtualControl))
+				{
+					virtualControl.DoMouseHover(e);
+					return;
+				}
+			}
+			
+			base.OnMouseHover(e);
+		}
+		
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			if (this.Disposing || this.IsDisposed) { return; }
+			
+			foreach (VirtualControl virtualControl in this.VirtualControls)
+			{
+				if (virtualControl.Visible && virtualControl.Enabled && virtualControl.AcceptMouseWheel && this.IsVirtualControlMouseEventTarget(virtualControl, e))
+				{
+					virtualControl.DoMouseWheel(e);
+					return;
+				}
+			}
+			
+			base.OnMouseWheel(e);
+		}
+		
 		protected override void OnClick(EventArgs e)
 		{
 			if (this.Disposing || this.IsDisposed) { return; }
