@@ -1,11 +1,12 @@
 /*
- * Stand-in for Windows' user32.dll and gdi32.dll under Mono, where neither exists.
+ * Stand-in for Windows' user32.dll, gdi32.dll and shlwapi.dll under Mono, where none exists.
  * It exports only the entry points that Cytera.Mesa imports. Where Mono's WinForms driver
  * (its internal class System.Windows.Forms.XplatUI) holds the real answer, the call is handed to
  * it through Mono's embedding API; the symbols resolve inside the running mono process. The rest
  * return the value that means "nothing happened".
  * Built by the test project and the example into their output folder as libuser32.dll.so;
- * Cytera.Mesa.dll.config beside it maps gdi32.dll and user32 to this library.
+ * Cytera.Mesa.dll.config beside it maps gdi32.dll, shlwapi.dll and user32 to this library.
+ * The shlwapi colour conversions are computed here (hue, luminance and saturation on 0..240).
  */
 #include <stdint.h>
 #include <string.h>
@@ -132,3 +133,67 @@ intptr_t SelectObject(intptr_t hdc, intptr_t object) { return 0; }
 int32_t BitBlt(intptr_t dest, int32_t x, int32_t y, int32_t width, int32_t height, intptr_t source, int32_t sx, int32_t sy, int32_t rop) { return 0; }
 int32_t DeleteDC(intptr_t hdc) { return 0; }
 int32_t DeleteObject(intptr_t object) { return 0; }
+
+/* shlwapi: RGB <-> HLS on the 0..240 scale that Windows uses; a grey has the undefined hue 160. */
+#define HLSMAX 240
+#define RGBMAX 255
+#define UNDEFINED_HUE (HLSMAX * 2 / 3)
+
+int32_t ColorRGBToHLS(int32_t rgb, int16_t *hue, int16_t *luminance, int16_t *saturation)
+{
+    int r = rgb & 0xFF, g = (rgb >> 8) & 0xFF, b = (rgb >> 16) & 0xFF;
+    int max = r > g ? (r > b ? r : b) : (g > b ? g : b);
+    int min = r < g ? (r < b ? r : b) : (g < b ? g : b);
+    int h, l = ((max + min) * HLSMAX + RGBMAX) / (2 * RGBMAX), s;
+    if (max == min) {
+        s = 0;
+        h = UNDEFINED_HUE;
+    } else {
+        int range = max - min;
+        int rdelta = ((max - r) * (HLSMAX / 6) + range / 2) / range;
+        int gdelta = ((max - g) * (HLSMAX / 6) + range / 2) / range;
+        int bdelta = ((max - b) * (HLSMAX / 6) + range / 2) / range;
+        if (l <= HLSMAX / 2)
+            s = (range * HLSMAX + (max + min) / 2) / (max + min);
+        else
+            s = (range * HLSMAX + (2 * RGBMAX - max - min) / 2) / (2 * RGBMAX - max - min);
+        if (r == max) h = bdelta - gdelta;
+        else if (g == max) h = HLSMAX / 3 + rdelta - bdelta;
+        else h = 2 * HLSMAX / 3 + gdelta - rdelta;
+        if (h < 0) h += HLSMAX;
+        if (h > HLSMAX) h -= HLSMAX;
+    }
+    *hue = (int16_t)h;
+    *luminance = (int16_t)l;
+    *saturation = (int16_t)s;
+    return 0;
+}
+
+static int hue_to_rgb(int n1, int n2, int hue)
+{
+    if (hue < 0) hue += HLSMAX;
+    if (hue > HLSMAX) hue -= HLSMAX;
+    if (hue < HLSMAX / 6) return n1 + ((n2 - n1) * hue + HLSMAX / 12) / (HLSMAX / 6);
+    if (hue < HLSMAX / 2) return n2;
+    if (hue < HLSMAX * 2 / 3) return n1 + ((n2 - n1) * (HLSMAX * 2 / 3 - hue) + HLSMAX / 12) / (HLSMAX / 6);
+    return n1;
+}
+
+int32_t ColorHLSToRGB(int16_t hue, int16_t luminance, int16_t saturation)
+{
+    int r, g, b;
+    if (saturation == 0) {
+        r = g = b = luminance * RGBMAX / HLSMAX;
+    } else {
+        int magic2 = luminance <= HLSMAX / 2
+            ? (luminance * (HLSMAX + saturation) + HLSMAX / 2) / HLSMAX
+            : luminance + saturation - (luminance * saturation + HLSMAX / 2) / HLSMAX;
+        int magic1 = 2 * luminance - magic2;
+        r = (hue_to_rgb(magic1, magic2, hue + HLSMAX / 3) * RGBMAX + HLSMAX / 2) / HLSMAX;
+        g = (hue_to_rgb(magic1, magic2, hue) * RGBMAX + HLSMAX / 2) / HLSMAX;
+        b = (hue_to_rgb(magic1, magic2, hue - HLSMAX / 3) * RGBMAX + HLSMAX / 2) / HLSMAX;
+    }
+    if (r > 255) r = 255; if (g > 255) g = 255; if (b > 255) b = 255;
+    if (r < 0) r = 0; if (g < 0) g = 0; if (b < 0) b = 0;
+    return r | (g << 8) | (b << 16);
+}

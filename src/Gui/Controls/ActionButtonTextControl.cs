@@ -67,6 +67,7 @@ namespace Cytera.Mesa.Gui.Controls
             VirtualControls.Add(_ActionButtonControl);
             _ActionButtonControl.Click += new EventHandler(ActionButtonControl_Click);
             _ActionButtonControl.VisibleChanged += new EventHandler(ActionButtonControl_VisibleChanged);
+            _ActionButtonControl.EnabledChanged += new EventHandler(ActionButtonControl_EnabledChanged);
             _ActionButtonControl.MouseUp += new MouseEventHandler(ActionButtonControl_MouseUp);
             _ActionButtonControl.MouseEnter += new EventHandler(ActionButtonControl_MouseEnter);
             _ActionButtonControl.MouseHover += new EventHandler(ActionButtonControl_MouseHover);
@@ -474,6 +475,12 @@ namespace Cytera.Mesa.Gui.Controls
         private void ActionButtonControl_VisibleChanged(object sender, EventArgs e)
         {
             PerformLayout();
+            OnActionButtonVisibleChanged(e);
+        }
+
+        private void ActionButtonControl_EnabledChanged(object sender, EventArgs e)
+        {
+            OnActionButtonEnabledChanged(e);
         }
 
         private void ActionButtonControl_Click(object sender, EventArgs e)

@@ -57,7 +57,6 @@ namespace Cytera.Mesa.Gui.Controls {
       // _CancelButton
       // 
       _CancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-      _CancelButton.DialogResult = DialogResult.Cancel;
       _CancelButton.FlatStyle = FlatStyle.System;
       _CancelButton.Location = new Point(359, 8);
       _CancelButton.Name = "_CancelButton";
@@ -85,6 +84,9 @@ namespace Cytera.Mesa.Gui.Controls {
       // 
       AcceptButton = _AcceptButton;
       CancelButton = _CancelButton;
+      // Setting CancelButton gives the button DialogResult.Cancel, which would close the form
+      // before the cancelable Cancel event; OnCancel sets the result instead.
+      _CancelButton.DialogResult = DialogResult.None;
       ClientSize = new Size(447, 405);
       Controls.Add(_TableLayoutPanel);
       FormBorderStyle = FormBorderStyle.Sizable;

@@ -191,6 +191,11 @@ namespace Cytera.Mesa.Gui.Controls
             if(DropDown == null)
                 return false;
 
+            // Already open for this control (Down pressed while open): its handlers stay
+            // registered once.
+            if(IsVisibleDropDownOwner())
+                return true;
+
             RegisterWithDropDown();
             
             bool result = DropDown.ShowDropDown(this);

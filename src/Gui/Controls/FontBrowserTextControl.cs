@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using Cytera.Mesa.Gui.DataReference;
 
 namespace Cytera.Mesa.Gui.Controls
 {
@@ -8,6 +9,8 @@ namespace Cytera.Mesa.Gui.Controls
     {
         public FontBrowserTextControl() : base()
         {
+            // Data is kept through display items, shown as the font's text.
+            DataDisplayItemFactory = new DefaultDataDisplayItemFactory(new ReflectionDataDisplayStrategy(null, null, -1, null, null));
         }
 
         protected override void OnBrowse(CancelEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using Cytera.Mesa.Gui.DataReference;
 
 namespace Cytera.Mesa.Gui.Controls
 {
@@ -14,6 +15,8 @@ namespace Cytera.Mesa.Gui.Controls
 
         public Int32TextControl()
         {
+            // Data is kept through display items, shown as the number's text and read from it.
+            DataDisplayItemFactory = new Int32DataDisplayItemFactory();
             // Starts empty, so both buttons stay disabled until a value is set.
             Int32Value  = null;
             Maximum = Int32.MaxValue;
@@ -152,6 +155,18 @@ namespace Cytera.Mesa.Gui.Controls
             base.OnReadOnlyChanged (e);
         }
 
+        protected override void OnTextChanged(EventArgs e)
+        {
+            UpdateButtonState();
+            base.OnTextChanged(e);
+        }
+
+        protected override void OnEnabledChanged(EventArgs e)
+        {
+            UpdateButtonState();
+            base.OnEnabledChanged(e);
+        }
+
         protected override void OnUp(EventArgs e)
         {
             AdjustInt32Value(Increment);
@@ -177,6 +192,22 @@ namespace Cytera.Mesa.Gui.Controls
             // Collapses the selection to the start of the text after the value changes.
             SelectionLength = 0;
             SelectionStart = 0;
+        }
+    
+        /// <summary>
+        /// Reads a typed number back as an Int32; other text gives no data.
+        /// </summary>
+        private class Int32DataDisplayItemFactory : DefaultDataDisplayItemFactory
+        {
+            public Int32DataDisplayItemFactory() : base(new ReflectionDataDisplayStrategy(null, null, -1, null, null))
+            {
+            }
+
+            public override object GetDataForText(string text)
+            {
+                int value;
+                return int.TryParse(text, out value) ? (object)value : null;
+            }
         }
     }
 }

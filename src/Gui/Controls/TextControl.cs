@@ -110,6 +110,7 @@ namespace Cytera.Mesa.Gui.Controls
       //
       _IconControl.Click += new EventHandler(Icon_Click);
       _IconControl.VisibleChanged += new EventHandler(Icon_VisibleChanged);
+      _IconControl.EnabledChanged += new EventHandler(Icon_EnabledChanged);
       _IconControl.MouseEnter += new EventHandler(Icon_MouseEnter);
       _IconControl.MouseHover += new EventHandler(Icon_MouseHover);
       _IconControl.MouseUp += new MouseEventHandler(Icon_MouseUp);
@@ -1433,6 +1434,12 @@ namespace Cytera.Mesa.Gui.Controls
     private void Icon_VisibleChanged(object sender, EventArgs e)
     {
       this.PerformLayout();
+      this.OnIconVisibleChanged(e);
+    }
+
+    private void Icon_EnabledChanged(object sender, EventArgs e)
+    {
+      this.OnIconEnabledChanged(e);
     }
 
     private void Icon_Click(object sender, EventArgs e)
