@@ -117,7 +117,7 @@ namespace Cytera.Mesa.Gui.Controls
 			else
 			{
 				this.StreamingDataListView.StopLoad();
-				this.StreamingDataListView.Items.Clear();
+				this.StreamingDataListView.DataList.Clear();
 			}
 		}
 		/// <summary>

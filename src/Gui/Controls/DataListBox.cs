@@ -14,6 +14,10 @@ namespace Cytera.Mesa.Gui.Controls
 
 		private DataList _DataList;
 		private DataList _SelectedDataList;
+		/// <summary>
+		/// Set while one side of the selection is copied to the other, so the copy is not echoed.
+		/// </summary>
+		private bool _SynchronizingSelection;
 
 		#endregion
 
@@ -63,7 +67,20 @@ namespace Cytera.Mesa.Gui.Controls
 			}
 			set
 			{
+				// The list follows the list box's selection, and the list box follows the list.
+				if (_SelectedDataList != null)
+				{
+					_SelectedDataList.InnerList.Inserted -= new DataReferenceListEventHandler(SelectedDataListInnerList_Changed);
+					_SelectedDataList.InnerList.Removed -= new DataReferenceListEventHandler(SelectedDataListInnerList_Changed);
+					_SelectedDataList.InnerList.Cleared -= new System.EventHandler(SelectedDataListInnerList_Changed);
+				}
 				_SelectedDataList = value;
+				if (_SelectedDataList != null)
+				{
+					_SelectedDataList.InnerList.Inserted += new DataReferenceListEventHandler(SelectedDataListInnerList_Changed);
+					_SelectedDataList.InnerList.Removed += new DataReferenceListEventHandler(SelectedDataListInnerList_Changed);
+					_SelectedDataList.InnerList.Cleared += new System.EventHandler(SelectedDataListInnerList_Changed);
+				}
 			}
 		}
 
@@ -137,6 +154,46 @@ namespace Cytera.Mesa.Gui.Controls
 		private void DataList_DataChanged(object sender, DataChangedEventArgs e)
 		{
 			Refresh();
+		}
+
+		protected override void OnSelectedIndexChanged(System.EventArgs e)
+		{
+			if (_SelectedDataList != null && !_SynchronizingSelection)
+			{
+				_SynchronizingSelection = true;
+				try
+				{
+					IDataReference[] selectedItems = new IDataReference[SelectedItems.Count];
+					SelectedItems.CopyTo(selectedItems, 0);
+					_SelectedDataList.InnerList.Clear();
+					_SelectedDataList.InnerList.AddRange(selectedItems);
+				}
+				finally
+				{
+					_SynchronizingSelection = false;
+				}
+			}
+			base.OnSelectedIndexChanged(e);
+		}
+
+		private void SelectedDataListInnerList_Changed(object sender, System.EventArgs e)
+		{
+			if (_SynchronizingSelection)
+			{
+				return;
+			}
+			_SynchronizingSelection = true;
+			try
+			{
+				for (int index = 0; index < Items.Count; index++)
+				{
+					SetSelected(index, _SelectedDataList.InnerList.Contains((IDataReference)Items[index]));
+				}
+			}
+			finally
+			{
+				_SynchronizingSelection = false;
+			}
 		}
 
 		#endregion

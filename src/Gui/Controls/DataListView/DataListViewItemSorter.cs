@@ -151,8 +151,7 @@ namespace Cytera.Mesa.Gui.Controls.DataListView
 				DataListViewColumnHeader primaryColumn =
 					DataListView.AllColumns[PrimaryCompareColumnIndex] as
 					DataListViewColumnHeader;
-				comparison = primaryColumn.DataCompareStrategy.Compare
-					(primaryColumn, itemX, itemY);
+				comparison = Compare(primaryColumn, itemX, itemY);
 				// The secondary column only breaks ties on the primary one.
 				if (comparison == 0 &&
 					SecondaryCompareColumnIndex >= 0 &&
@@ -161,8 +160,7 @@ namespace Cytera.Mesa.Gui.Controls.DataListView
 					DataListViewColumnHeader secondaryColumn =
 						DataListView.AllColumns[SecondaryCompareColumnIndex] as
 						DataListViewColumnHeader;
-					comparison = secondaryColumn.DataCompareStrategy.Compare
-						(secondaryColumn, itemX, itemY);
+					comparison = Compare(secondaryColumn, itemX, itemY);
 				}
 				// Descending negates the combined result, so both columns reverse together.
 				if (SortOrder == SortOrder.Descending)
@@ -177,6 +175,18 @@ namespace Cytera.Mesa.Gui.Controls.DataListView
 		///   Raises the <see cref="AfterSort" /> event.
 		/// </summary>
 		/// <param name="e">An <see cref="EventArgs" /> that contains the event data.</param>
+		/// <summary>
+		/// A column without a compare strategy orders no items.
+		/// </summary>
+		private static int Compare(DataListViewColumnHeader column, DataListViewItem x, DataListViewItem y)
+		{
+			if (column.DataCompareStrategy == null)
+			{
+				return 0;
+			}
+			return column.DataCompareStrategy.Compare(column, x, y);
+		}
+
 		private void OnAfterSort(EventArgs e)
 		{
 			if (AfterSort != null)

@@ -151,10 +151,10 @@ namespace Cytera.Mesa.Gui.Controls.DataListView {
 
           //Create this object stream
           objectStream = _ListView.ObjectStreamFactory.CreateObjectStream(DataListDescriptor, _SortField, _SortOrder);
-          closeStream = new MethodInvoker(objectStream.Dispose);
           if (objectStream == null) {
             return;
           }
+          closeStream = new MethodInvoker(objectStream.Dispose);
 
           //Load the items in sets
           bool endReached = false;

@@ -19,7 +19,7 @@ namespace Cytera.Mesa.Gui.Controls.DataTreeView
 
 			_Enabled = true;
 
-			// A null filter list becomes an empty one, so FilterSubData then always returns false.
+			// A null filter list becomes an empty one, so FilterSubData then lets every item appear.
 			if (filters == null)
 			{
 				_Filters = new List<ISubDataProviderFilter>();
@@ -97,16 +97,18 @@ namespace Cytera.Mesa.Gui.Controls.DataTreeView
 			object subData)
 		{
 			// Disabled filters are skipped; the first enabled filter that accepts the child
-			// decides.
+			// decides, and with no enabled filter every child appears.
+			bool filtered = false;
 			foreach (ISubDataProviderFilter Filter in Filters)
 			{
 				if (Filter.Enabled && Filter.FilterSubData(data, subData))
 				{
 					return true;
 				}
+				filtered |= Filter.Enabled;
 			}
 
-			return false;
+			return !filtered;
 		}
 
 		public virtual object ResolveSubData(

@@ -176,7 +176,12 @@ namespace Cytera.Mesa.Gui.Controls.DataTreeView
 			}
 			set
 			{
+				// Turning a provider or filter on or off refreshes the node.
+				if (_SubDataProvider != null)
+					_SubDataProvider.HasSubDataChanged -= new EventHandler(SubDataProvider_SubDataProviderEnabledChanged);
 				_SubDataProvider = value;
+				if (_SubDataProvider != null)
+					_SubDataProvider.HasSubDataChanged += new EventHandler(SubDataProvider_SubDataProviderEnabledChanged);
 			}
 		}
 
@@ -342,6 +347,7 @@ namespace Cytera.Mesa.Gui.Controls.DataTreeView
 
 		protected virtual void DisposeManagedResources()
 		{
+			SubDataProvider = null;
 			if(DataList != null)
 				DataList.Clear();
 		}

@@ -107,14 +107,14 @@ namespace Cytera.Mesa.Gui.Controls.DataTreeView
                             IEnumerable enumDataList = (IEnumerable)rawSubData;
                             foreach (object rawSubDataValue in enumDataList)
                             {
-                                // FilterSubData returning true means the item is excluded.
-                                if (!subDataProvider.FilterSubData(data, rawSubDataValue))
+                                // FilterSubData returning true means the item appears.
+                                if (subDataProvider.FilterSubData(data, rawSubDataValue))
                                 {
                                     return true;
                                 }
                             }
                         }
-                        else if (!subDataProvider.FilterSubData(data, rawSubData))
+                        else if (subDataProvider.FilterSubData(data, rawSubData))
                         {
                             return true;
                         }
@@ -156,7 +156,7 @@ namespace Cytera.Mesa.Gui.Controls.DataTreeView
                             IEnumerable enumDataList = (IEnumerable)rawSubData;
                             foreach (object rawSubDataValue in enumDataList)
                             {
-                                if (!subDataProvider.FilterSubData(data, rawSubDataValue))
+                                if (subDataProvider.FilterSubData(data, rawSubDataValue))
                                 {
                                     // Items that resolve to null are dropped, so HasSubData can
                                     // report true while this returns an empty array.
@@ -168,7 +168,7 @@ namespace Cytera.Mesa.Gui.Controls.DataTreeView
                                 }
                             }
                         }
-                        else if (!subDataProvider.FilterSubData(data, rawSubData))
+                        else if (subDataProvider.FilterSubData(data, rawSubData))
                         {
                             object subDataValue = subDataProvider.ResolveSubData(data, rawSubData);
                             if (subDataValue != null)

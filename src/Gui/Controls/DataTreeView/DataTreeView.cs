@@ -270,7 +270,7 @@ namespace Cytera.Mesa.Gui.Controls.DataTreeView
 
 		#region IDataListDescriptorFactory Member
 
-		IDataListDescriptor IDataListDescriptorFactory.CreateDataListDescriptor()
+		public IDataListDescriptor CreateDataListDescriptor()
 		{
 			if (this.DataListDescriptorFactory != null)
 			{

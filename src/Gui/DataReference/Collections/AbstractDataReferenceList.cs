@@ -142,9 +142,10 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
     }
 
     public virtual void Move(int index, IDataReference dataReference) {
-      // Null references and target indexes outside the current list are ignored.
+      // Null references and target indexes outside the current list are ignored; Count moves to
+      // the end.
       if (dataReference == null) return;
-      if (index < 0 || index >= this.Count) return;
+      if (index < 0 || index > this.Count) return;
 
       int oldIndex = this.IndexOf(dataReference);
       // index is the final position; an item already there raises no event.
@@ -152,7 +153,7 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
 
       if (oldIndex != -1) {
         this.RemoveAtInternal(oldIndex);
-        this.InsertInternal(index, dataReference);
+        this.InsertInternal(Math.Min(index, this.Count), dataReference);
         OnMoved(new DataReferenceListEventArgs(dataReference, index));
       } else {
         // An item not yet in the list is inserted, raising Inserting and Inserted instead of
@@ -167,7 +168,7 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
       int dataReferencesLength = dataReferences.Length;
 
       if (dataReferencesLength == 0) return;
-      if (index < 0 || index >= this.Count) return;
+      if (index < 0 || index > this.Count) return;
       // Moving every item is a no-op.
       if (dataReferencesLength == this.Count) return;
 
@@ -194,6 +195,7 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
 
       try {
         RemoveRangeInternal(dataReferences);
+        index = Math.Min(index, this.Count);
         // Inserting from the end at one index keeps the array's order; Moved fires in reverse,
         // flagging the first element as last.
         for (int i = dataReferencesLength - 1; i >= 0; i--) {
