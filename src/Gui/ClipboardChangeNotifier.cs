@@ -56,6 +56,12 @@ namespace Cytera.Mesa.Gui
                 if (_Instance == null)
                 {
                     _Instance = new ClipboardChangeNotifier();
+                    // The notifier gets its window and joins the clipboard viewer chain when first
+                    // used.
+                    CreateParams createParams = new CreateParams();
+                    createParams.Caption = "";
+                    _Instance.CreateHandle(createParams);
+                    _Instance.Install();
                 }
 
                 return _Instance;

@@ -32,7 +32,7 @@ namespace Cytera.Mesa.Data.Model
 	/// the data objects themselves, or data keys like IDs, only a few data models are
 	/// needed through the codebase.  Data comparisons are simpler, etc.
 	/// </summary>
-	public sealed class DataModelManager
+	public sealed class DataModelManager : IDisposable
 	{
         #region Event handling glue
         public event DataModelCreatedEventHandler DataModelCreated;
@@ -76,8 +76,18 @@ namespace Cytera.Mesa.Data.Model
 
 			_IdentifiedModelCache = new Hashtable();
 			_UnidentifiedModelCache = new Hashtable();
+
+			// The models follow the store's changes and deletions.
+			_DataStore.DataChanged += new DataChangedEventHandler(DataStore_DataChanged);
+			_DataStore.DataDeleted += new DataDeletedEventHandler(DataStore_DataDeleted);
         }
         #endregion
+
+        public void Dispose()
+        {
+			_DataStore.DataChanged -= new DataChangedEventHandler(DataStore_DataChanged);
+			_DataStore.DataDeleted -= new DataDeletedEventHandler(DataStore_DataDeleted);
+        }
 
         #region Public properties and methods
         public Type DataType

@@ -67,7 +67,7 @@ namespace Cytera.Mesa.Gui.TextFinder
         /// Abc   **A**
         /// Abc   *a?Aa*b*C*Ab*C*
         /// </summary> 
-        Wildcards = 3,
+        Wildcards = 8,
 
         /// <summary>
         /// Specifies that the target text is the form of regular expression.

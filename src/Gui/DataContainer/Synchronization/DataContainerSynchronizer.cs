@@ -10,6 +10,7 @@ namespace Cytera.Mesa.Gui.DataContainer.Synchronization
 	{
 		private Gui.DataContainer.DataContainer _DataContainer;
 		private IDataSource _DataSource;
+		private int _ApplyingDataSourceChangeCount;
 
 		public DataContainerSynchronizer(Gui.DataContainer.DataContainer dataContainer, IDataSource dataSource)
 		{			
@@ -39,6 +40,17 @@ namespace Cytera.Mesa.Gui.DataContainer.Synchronization
 				return _DataSource;
 			}
 		}
+		/// <summary>
+		/// True while a change from the data source is applied to the container, so the
+		/// container's events for it are not sent back to the source.
+		/// </summary>
+		protected bool ApplyingDataSourceChange
+		{
+			get
+			{
+				return _ApplyingDataSourceChangeCount > 0;
+			}
+		}
 		#endregion
 				
 		#region Public Methods
@@ -49,7 +61,15 @@ namespace Cytera.Mesa.Gui.DataContainer.Synchronization
 			{
 				// Sources without get-all support are never reloaded; the container then only
 				// follows individual add, remove and clear events.
-				DataContainer.Data = DataSource.GetAllData();
+				_ApplyingDataSourceChangeCount++;
+				try
+				{
+					DataContainer.Data = DataSource.GetAllData();
+				}
+				finally
+				{
+					_ApplyingDataSourceChangeCount--;
+				}
 			}
 		}
 
@@ -117,22 +137,54 @@ namespace Cytera.Mesa.Gui.DataContainer.Synchronization
 
 		private void DataSource_DataAdded(object sender, DataSourceEventArgs e)
 		{
-			DataSourceDataAdded(e);
+			_ApplyingDataSourceChangeCount++;
+			try
+			{
+				DataSourceDataAdded(e);
+			}
+			finally
+			{
+				_ApplyingDataSourceChangeCount--;
+			}
 		}
 
 		private void DataSource_DataRemoved(object sender, DataSourceEventArgs e)
 		{
-			DataSourceDataRemoved(e);
+			_ApplyingDataSourceChangeCount++;
+			try
+			{
+				DataSourceDataRemoved(e);
+			}
+			finally
+			{
+				_ApplyingDataSourceChangeCount--;
+			}
 		}
 
 		private void DataSource_DataMoved(object sender, DataSourceEventArgs e)
 		{
-			DataSourceDataMoved(e);
+			_ApplyingDataSourceChangeCount++;
+			try
+			{
+				DataSourceDataMoved(e);
+			}
+			finally
+			{
+				_ApplyingDataSourceChangeCount--;
+			}
 		}
 
 		private void DataSource_DataCleared(object sender, EventArgs e)
 		{
-			DataSourceDataCleared(e);
+			_ApplyingDataSourceChangeCount++;
+			try
+			{
+				DataSourceDataCleared(e);
+			}
+			finally
+			{
+				_ApplyingDataSourceChangeCount--;
+			}
 		}
 
 		private void DataSource_DataChanged(object sender, EventArgs e)

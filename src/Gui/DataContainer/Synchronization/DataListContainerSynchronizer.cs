@@ -68,21 +68,20 @@ namespace Cytera.Mesa.Gui.DataContainer.Synchronization
 		
 		protected virtual void DataListContainerInserted(DataListEventArgs e)
 		{
-			// This fires also for items that came from the source, so the source must tolerate or
-			// ignore an add echoed back to it.
-			if(DataSource.SupportsAddData)
+			// Items that came from the source are not sent back to it.
+			if(!ApplyingDataSourceChange && DataSource.SupportsAddData)
 				DataSource.AddData(e.Data, e.Index);
 		}
 
 		protected virtual void DataListContainerRemoved(DataListEventArgs e)
 		{
-			if(DataSource.SupportsRemoveData)
+			if(!ApplyingDataSourceChange && DataSource.SupportsRemoveData)
 				DataSource.RemoveData(e.Data, e.Index);
 		}
 
 		protected virtual void DataListContainerMoved(DataListEventArgs e)
 		{
-			if(DataSource.SupportsMoveData)
+			if(!ApplyingDataSourceChange && DataSource.SupportsMoveData)
 				DataSource.MoveData(e.Data, e.Index);
 		}
 		#endregion
