@@ -309,6 +309,7 @@ namespace Cytera.Mesa.Gui.Controls.FormView
                     }
                 }
             }
+            FullRefresh();
         }
 
         internal FormViewModel.ElementCollection Elements
@@ -2163,9 +2164,9 @@ namespace Cytera.Mesa.Gui.Controls.FormView
 
             FormViewModel.ElementComparer comparer = 
 				new FormViewModel.ElementComparer(FormViewModel, useCategories);
-            // With SortOrder.None the model's own order is kept. The comparer is still built, but
-            // it is not used.
-            if (SortOrder != SortOrder.None)
+            // With SortOrder.None the model's own order is kept, grouped by category when
+            // categories are used.
+            if (SortOrder != SortOrder.None || useCategories)
             {
                 sortedElements.Sort(comparer);
             }
@@ -2557,6 +2558,7 @@ namespace Cytera.Mesa.Gui.Controls.FormView
         private void CategoryControl_AfterExpand(object sender, EventArgs e)
 		{
             FormViewCategoryControl categoryControl = (FormViewCategoryControl)sender;
+            SetCategoryExpanded(categoryControl.Category, true);
 
             ReorderElementViewsWithSuspendedLayout();
             OnAfterCategoryExpand(
@@ -2571,6 +2573,7 @@ namespace Cytera.Mesa.Gui.Controls.FormView
 		{
             FormViewCategoryControl categoryControl = (FormViewCategoryControl)sender;
             string category = categoryControl.Category;
+            SetCategoryExpanded(category, false);
             if (ActiveElement != null)
             {
                 // This assumes GetElementCategory returns non-null for the active element whenever
