@@ -155,7 +155,8 @@ namespace Cytera.Mesa.Gui.Controls
 		[EditorBrowsable(EditorBrowsableState.Always)]
 		public override string Text
 		{
-			get { return _TitleLabel.Text; }
+			// Like any control's Text it is never null; the window is created with it as caption.
+			get { return _TitleLabel.Text ?? string.Empty; }
 			set { _TitleLabel.Text = value; }
 		}
 		

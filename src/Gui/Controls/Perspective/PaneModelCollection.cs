@@ -35,10 +35,16 @@ namespace Cytera.Mesa.Gui.Controls.Perspective {
 		}
 
 		/// <summary>
-		/// Always returns null; the pane type is not used.
+		/// The panes of the given type, in collection order.
 		/// </summary>
 		public PaneModel[] GetValues(PaneType paneType) {
-			return null;
+			ArrayList panes = new ArrayList();
+			foreach (PaneModel pane in List) {
+				if (pane.Pane.PaneType == paneType) {
+					panes.Add(pane);
+				}
+			}
+			return (PaneModel[])panes.ToArray(typeof(PaneModel));
 		}
 	}
 }

@@ -99,9 +99,21 @@ namespace Cytera.Mesa.Gui.Controls.Perspective {
                 return GetPanes(true);
             }
 
+            /// <summary>
+            /// The panes of the collection, and with recursive those of its nested strips too.
+            /// </summary>
             public PaneModelCollection GetPanes(bool recursive) {
-                // Always returns null, whatever the value of recursive.
-                return null;
+                PaneModelCollection panes = new PaneModelCollection();
+                foreach (IPaneStripElement element in List) {
+                    if (element is PaneModel) {
+                        panes.Add((PaneModel)element);
+                    } else if (recursive && element is PaneStripModel) {
+                        foreach (PaneModel pane in ((PaneStripModel)element).Elements.GetPanes(true)) {
+                            panes.Add(pane);
+                        }
+                    }
+                }
+                return panes;
             }
 
             #endregion

@@ -53,9 +53,10 @@ namespace Cytera.Mesa.Gui.Controls.Perspective {
 
 			_PaneControls = new List<PaneControl>();
 
-			// The feedback cursor is loaded from an embedded resource that sits next to this
-			// type's namespace. The stream is closed as soon as the cursor has been built from it.
-			Stream s = this.GetType().Assembly.GetManifestResourceStream(this.GetType(), "Resources.Cursors.TransferViewFeedbackCursor.cur");
+			// The feedback cursor is loaded from an embedded resource beside PerspectiveControl's
+			// namespace, also for subclasses. The stream is closed as soon as the cursor has been
+			// built from it.
+			Stream s = typeof(PerspectiveControl).Assembly.GetManifestResourceStream(typeof(PerspectiveControl), "Resources.Cursors.TransferViewFeedbackCursor.cur");
 			_TransferViewFeedbackCursor = new Cursor(s);
 			s.Close();
 			_TransferViewForm = new PerspectiveControlTransferViewForm();

@@ -274,8 +274,8 @@ namespace Cytera.Mesa.Gui.Controls.Perspective.DataView
 			// container unhooks its Disposed handler.
 			SetDataReference( null );
 			OriginDataContainer = null;
-			if( DataViewTitleProvider != null )
-				DataViewTitleProvider.Dispose();
+			// The setter unhooks the provider before disposing it, so it is disposed once.
+			DataViewTitleProvider = null;
 
 			base.DisposeManagedResources();
 		}
