@@ -245,7 +245,7 @@ namespace Cytera.Mesa.Tests
                 listView.SelectedItems.Clear();
                 Application.DoEvents();
 
-                Assert.Equal(0, listView.SelectedDataList.Count);
+                Assert.Empty(listView.SelectedDataList);
                 Assert.Equal(4, listView.DataList.Count);
                 listView.Items[0].Selected = true;
                 Assert.Equal(new object[] { rows[0] }, listView.SelectedDataList.Cast<object>().ToArray());
