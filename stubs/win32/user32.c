@@ -1,22 +1,30 @@
 /*
  * Stand-in for Windows' user32.dll, gdi32.dll and shlwapi.dll under Mono, where none exists.
  * It exports only the entry points that Cytera.Mesa imports. Where Mono's WinForms driver
- * (its internal class System.Windows.Forms.XplatUI) holds the real answer, the call is handed to
- * it through Mono's embedding API; the symbols resolve inside the running mono process. The rest
- * return the value that means "nothing happened".
+ * (its internal class System.Windows.Forms.XplatUI) or the control behind a handle holds the
+ * real answer, the call is handed to it through Mono's embedding API; the symbols resolve inside
+ * the running mono process. ShowWindow also sets the control's Visible, as WM_SHOWWINDOW does;
+ * SendMessage answers LVM_GETHEADER from Mono's ListView. The clipboard viewer is told of changes
+ * by a thread that watches the CLIPBOARD selection through XFixes. CreateCompatibleBitmap makes a
+ * blank libgdiplus bitmap, which Mono's Image.FromHbitmap takes. The rest return the value that
+ * means "nothing happened".
  * Built by the test project and the example into their output folder as libuser32.dll.so;
  * Cytera.Mesa.dll.config beside it maps gdi32.dll, shlwapi.dll and user32 to this library.
  * The shlwapi colour conversions are computed here (hue, luminance and saturation on 0..240).
  */
 #include <stdint.h>
 #include <string.h>
+#include <pthread.h>
+#include <unistd.h>
 #include <X11/Xlib.h>
+#include <X11/extensions/Xfixes.h>
 #include <mono/jit/jit.h>
 #include <mono/metadata/assembly.h>
 #include <mono/metadata/class.h>
 #include <mono/metadata/object.h>
 #include <mono/metadata/appdomain.h>
 #include <mono/metadata/image.h>
+#include <mono/metadata/threads.h>
 
 static MonoImage *winforms_image(void)
 {
@@ -99,13 +107,48 @@ intptr_t SetParent(intptr_t child, intptr_t parent)
     return previous;
 }
 
+/* The managed object of a window handle (Control.FromHandle), or NULL. */
+static MonoObject *control_from_handle(intptr_t hwnd)
+{
+    MonoClass *klass = winforms_class("Control");
+    MonoMethod *method = klass ? mono_class_get_method_from_name(klass, "FromHandle", 1) : NULL;
+    MonoObject *exception = NULL, *control;
+    void *args[] = { &hwnd };
+    if (!method) return NULL;
+    control = mono_runtime_invoke(method, NULL, args, &exception);
+    return exception ? NULL : control;
+}
+
+/* Maps or unmaps the window, then sets the control's Visible to the shown state, as the
+ * WM_SHOWWINDOW that Windows sends does (VisibleChanged is raised). */
 int32_t ShowWindow(intptr_t hwnd, int32_t command)
 {
     int32_t visible = command != 0, activate = 1;
     void *args[] = { &hwnd, &visible, &activate };
     MonoObject *result = xplatui("SetVisible", 3, args);
+    MonoObject *control = control_from_handle(hwnd), *exception = NULL;
+    MonoProperty *property = control ? mono_class_get_property_from_name(winforms_class("Control"), "Visible") : NULL;
+    void *value[] = { &visible };
+    if (property) mono_property_set_value(property, control, value, &exception);
     return result ? *(int32_t *)mono_object_unbox(result) : 0;
 }
+
+/* LVM_GETHEADER: the handle of the header control that Mono's ListView holds in header_control. */
+static intptr_t list_view_header(intptr_t hwnd)
+{
+    MonoClass *list_view = winforms_class("ListView");
+    MonoClassField *field = list_view ? mono_class_get_field_from_name(list_view, "header_control") : NULL;
+    MonoObject *control = control_from_handle(hwnd), *header = NULL, *exception = NULL, *handle;
+    MonoProperty *property;
+    if (!field || !control || !mono_object_isinst(control, list_view)) return 0;
+    mono_field_get_value(control, field, &header);
+    property = header ? mono_class_get_property_from_name(winforms_class("Control"), "Handle") : NULL;
+    if (!property) return 0;
+    handle = mono_property_get_value(property, header, NULL, &exception);
+    return exception ? 0 : unbox_intptr(handle);
+}
+
+#define LVM_GETHEADER 0x101F
 
 intptr_t SendMessage(intptr_t hwnd, int32_t message, intptr_t wparam, intptr_t lparam)
 {
@@ -114,6 +157,7 @@ intptr_t SendMessage(intptr_t hwnd, int32_t message, intptr_t wparam, intptr_t l
     MonoMethod *method = NULL;
     MonoObject *exception = NULL, *result;
     void *iter = NULL;
+    if (message == LVM_GETHEADER) return list_view_header(hwnd);
     /* XplatUI.SendMessage has two overloads of which the one taking (IntPtr, Msg, IntPtr, IntPtr) is wanted. */
     while (klass && (method = mono_class_get_methods(klass, &iter)))
         if (!strcmp(mono_method_get_name(method), "SendMessage") &&
@@ -124,15 +168,82 @@ intptr_t SendMessage(intptr_t hwnd, int32_t message, intptr_t wparam, intptr_t l
 }
 
 int32_t FlashWindowEx(void *info) { return 0; }
-intptr_t SetClipboardViewer(intptr_t hwnd) { return 0; }
-int32_t ChangeClipboardChain(intptr_t hwnd, intptr_t next) { return 0; }
+
+/* The clipboard viewer: a thread watches the CLIPBOARD selection's owner through XFixes and posts
+ * WM_DRAWCLIPBOARD to the current viewer. Mono sets the owner once per data format, so the
+ * notifications that arrive within a tenth of a second are one change, as on Windows. */
+#define WM_DRAWCLIPBOARD 0x0308
+static volatile intptr_t clipboard_viewer;
+
+/* Reads the notifications waiting; nonzero when there were any. */
+static int drain_events(Display *display)
+{
+    XEvent event;
+    int any = 0;
+    for (; XPending(display); any = 1) XNextEvent(display, &event);
+    return any;
+}
+
+static void *watch_clipboard(void *unused)
+{
+    Display *display = XOpenDisplay(NULL);
+    int event_base, error_base;
+    int32_t message = WM_DRAWCLIPBOARD;
+    intptr_t viewer, zero = 0;
+    void *args[] = { &viewer, &message, &zero, &zero };
+    XEvent event;
+    if (!display || !XFixesQueryExtension(display, &event_base, &error_base)) return NULL;
+    mono_thread_attach(mono_get_root_domain());
+    XFixesSelectSelectionInput(display, DefaultRootWindow(display), XInternAtom(display, "CLIPBOARD", False),
+                               XFixesSetSelectionOwnerNotifyMask);
+    for (;;) {
+        XNextEvent(display, &event);
+        if (event.type != event_base + XFixesSelectionNotify) continue;
+        do usleep(100000); while (drain_events(display));
+        viewer = clipboard_viewer;
+        if (viewer) xplatui("PostMessage", 4, args);
+    }
+    return NULL;
+}
+
+static void start_clipboard_watch(void)
+{
+    pthread_t watcher;
+    pthread_create(&watcher, NULL, watch_clipboard, NULL);
+}
+
+intptr_t SetClipboardViewer(intptr_t hwnd)
+{
+    static pthread_once_t once = PTHREAD_ONCE_INIT;
+    intptr_t previous = clipboard_viewer;
+    pthread_once(&once, start_clipboard_watch);
+    clipboard_viewer = hwnd;
+    return previous;
+}
+
+int32_t ChangeClipboardChain(intptr_t hwnd, intptr_t next)
+{
+    if (clipboard_viewer == hwnd) clipboard_viewer = next;
+    return 0;
+}
 
 intptr_t CreateCompatibleDC(intptr_t hdc) { return 0; }
-intptr_t CreateCompatibleBitmap(intptr_t hdc, int32_t width, int32_t height) { return 0; }
+/* Under Mono, Image.FromHbitmap takes a libgdiplus bitmap as the HBITMAP, so a blank one of the
+ * asked size is made (0 on failure); DeleteObject frees it. */
+int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, void *scan0, void **bitmap);
+int GdipDisposeImage(void *image);
+#define PixelFormat32bppARGB 0x26200A
+
+intptr_t CreateCompatibleBitmap(intptr_t hdc, int32_t width, int32_t height)
+{
+    void *bitmap = NULL;
+    return GdipCreateBitmapFromScan0(width, height, 0, PixelFormat32bppARGB, NULL, &bitmap) == 0 ? (intptr_t)bitmap : 0;
+}
+
 intptr_t SelectObject(intptr_t hdc, intptr_t object) { return 0; }
 int32_t BitBlt(intptr_t dest, int32_t x, int32_t y, int32_t width, int32_t height, intptr_t source, int32_t sx, int32_t sy, int32_t rop) { return 0; }
 int32_t DeleteDC(intptr_t hdc) { return 0; }
-int32_t DeleteObject(intptr_t object) { return 0; }
+int32_t DeleteObject(intptr_t object) { return object && GdipDisposeImage((void *)object) == 0; }
 
 /* shlwapi: RGB <-> HLS on the 0..240 scale that Windows uses; a grey has the undefined hue 160. */
 #define HLSMAX 240
