@@ -100,9 +100,9 @@ namespace Cytera.Mesa.Collections
                 InnerSet(key, value);
 
                 // Redundant after Remove for a present key, and passes default(TValue) when the
-                // key was new; either way it runs before the new value is registered, so a value
-                // stored again under the same key stays registered.
-                UnregisterValueForDisposed(oldVal);
+                // key was new. A value still stored under another key, or stored again under this
+                // one, stays registered.
+                if (!Values.Contains(oldVal)) UnregisterValueForDisposed(oldVal);
 
                 RegisterKeyForDisposed(key);
                 RegisterValueForDisposed(value);
@@ -177,7 +177,9 @@ namespace Cytera.Mesa.Collections
             bool returnValue = InnerRemove(key);
             if (returnValue) {
                 UnregisterKeyForDisposed(key);
-                UnregisterValueForDisposed(val);
+                // A value still stored under another key keeps its handler, so disposing it
+                // still removes that entry.
+                if (!Values.Contains(val)) UnregisterValueForDisposed(val);
 
                 // Removed carries the old value as the previous value and default(TValue) as the
                 // new one.

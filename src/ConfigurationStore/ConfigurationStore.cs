@@ -159,9 +159,10 @@ namespace Cytera.Mesa.ConfigurationStore
 				}
 			}
 			// Any '.' at all, including one inside a name such as "v1.2", takes the slower path
-			// below, which gives the same result for such names.
-			if (path.IndexOf(CurrentPathElementSignifier) < 0 && path.IndexOf(DoublePathElementDelimiter) < 0)
-			{ // no chance of .., ., or // in the path, so just return it
+			// below, which gives the same result for such names. So does a trailing delimiter,
+			// which the path below strips.
+			if (path.IndexOf(CurrentPathElementSignifier) < 0 && path.IndexOf(DoublePathElementDelimiter) < 0 && !path.EndsWith(PathElementDelimiter))
+			{ // no chance of .., ., // or a trailing / in the path, so just return it
 				return path;
 			}
 

@@ -50,6 +50,23 @@ namespace Cytera.Mesa.Tests
             Assert.Same(second, dictionary["b"]);
             Assert.Equal(new[] { "added a", "set b", "removed a" }, log);
         }
+
+        [Fact]
+        public void DisposedValueLeavesEveryKeyStillHoldingIt()
+        {
+            var dictionary = new BetterDictionary<string, DisposeNotifier>();
+            var shared = new DisposeNotifier();
+            foreach (string key in new[] { "a", "b", "c" }) dictionary.Add(key, shared);
+            dictionary.Remove("a");
+            dictionary["b"] = new DisposeNotifier();
+            var removed = new List<string>();
+            dictionary.Removed += (s, e) => removed.Add(e.Key);
+
+            shared.Dispose();
+
+            Assert.Equal(new[] { "c" }, removed);
+            Assert.Equal(new[] { "b" }, dictionary.Keys);
+        }
     }
 
     public class IoTests
@@ -242,6 +259,17 @@ namespace Cytera.Mesa.Tests
             Assert.Equal("/app/a/b", store.CanonicalizePath("/app//a/./b/"));
             Assert.Equal("/app", store.CanonicalizePath("/app/.."));
             Assert.Null(store.CanonicalizePath(null));
+        }
+
+        [Fact]
+        public void TrailingDelimiterNamesTheSameNode()
+        {
+            var store = new MemoryStore("/app/ui");
+
+            store.SetValue("opts/", "on");
+
+            Assert.Equal("on", store.GetValue("opts"));
+            Assert.Equal("/app/x", store.CanonicalizePath("/app/x/"));
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Cytera.Mesa.Gui.Controls;
+using Cytera.Mesa.Gui.Controls.DataListStrip;
 using Cytera.Mesa.Gui.Controls.DataListView;
 using Cytera.Mesa.Gui.Controls.DataTreeView;
 using Cytera.Mesa.Gui.DataReference;
@@ -128,6 +129,27 @@ namespace Cytera.Mesa.Tests
             Assert.Equal(new object[] { rows[2], rows[0], rows[1] }, listBox.DataList.Cast<object>().ToArray());
             listBox.DataList.Remove(rows[2]);
             Assert.Equal(new[] { "row0", "row1" }, Enumerable.Range(0, 2).Select(listBox.GetItemText).ToArray());
+        }
+
+        [Fact]
+        public void DataListStripSelectionAndSelectedDataListFollowEachOther()
+        {
+            var strip = new DataListStripControl();
+            strip.DataList = new DataSet(new DefaultDataReferenceList(strip.Items),
+                new DataListStripItemFactory(new ReflectionDataDisplayStrategy(new[] { "Name" }, null, -1, null, "")));
+            strip.SelectedDataList = new DataSet(new SelectionDataReferenceList(), new DataListDataReferenceFactory(strip.DataList));
+            Row[] rows = Rows(3);
+            strip.DataList.AddRange(rows);
+
+            ((ListStripItem)strip.DataList.GetDataReferenceForData(rows[1])).Selected = true;
+            Assert.Equal(new object[] { rows[1] }, strip.SelectedDataList.Cast<object>().ToArray());
+
+            strip.SelectedDataList.Add(rows[2]);
+            Assert.Equal(new[] { false, true, true }, strip.Items.GetValues().Select(item => item.Selected).ToArray());
+            Assert.Equal(2, strip.SelectedDataList.Count);
+
+            strip.SelectedDataList.Clear();
+            Assert.Empty(strip.SelectedItems.GetValues());
         }
 
         [Fact]

@@ -66,6 +66,8 @@ namespace Cytera.Mesa.Tests
         {
             var dropDownForm = new DropDownForm { Content = new TextBox() };
             var field = new CountingDropDownFormTextControl(dropDownForm);
+            int hidden = 0;
+            field.AfterHideDropDown += (s, e) => hidden++;
             using (ShowOnForm(field))
             {
                 StripTests.Click(field, new Point(field.Width - 4, field.Height / 2));
@@ -78,6 +80,7 @@ namespace Cytera.Mesa.Tests
                 };
                 Assert.True(pressInDropDown(Keys.Escape));
                 Assert.False(field.IsVisibleDropDownOwner());
+                Assert.Equal(1, hidden);
 
                 SendMessage(field.InnerTextBox.Handle, 0x100, (IntPtr)(int)Keys.Down, IntPtr.Zero);
                 SendMessage(field.InnerTextBox.Handle, 0x100, (IntPtr)(int)Keys.Down, IntPtr.Zero);
@@ -85,6 +88,24 @@ namespace Cytera.Mesa.Tests
                 Assert.True(pressInDropDown(Keys.Enter));
                 Assert.False(field.IsVisibleDropDownOwner());
                 Assert.Equal(1, field.Accepted);
+                Assert.Equal(2, hidden);
+            }
+        }
+
+        [Fact]
+        public void ReadOnlyDropDownFieldDoesNotOpenFromItsButton()
+        {
+            var field = new DropDownFormTextControl(new DropDownForm { Content = new TextBox() });
+            using (ShowOnForm(field))
+            {
+                field.ReadOnly = true;
+                StripTests.Click(field, new Point(field.Width - 4, field.Height / 2));
+                Assert.False(field.IsVisibleDropDownOwner());
+
+                field.ReadOnly = false;
+                StripTests.Click(field, new Point(field.Width - 4, field.Height / 2));
+                Assert.True(field.IsVisibleDropDownOwner());
+                field.HideDropDown();
             }
         }
 

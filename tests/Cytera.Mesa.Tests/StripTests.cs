@@ -96,6 +96,21 @@ namespace Cytera.Mesa.Tests
         }
 
         [Fact]
+        public void SingleSelectListStripKeepsOneSelectedItem()
+        {
+            var strip = new ListStripControl { MultiSelect = false };
+            ListStripItem first = new ListStripItem("first"), second = new ListStripItem("second");
+            strip.Items.Add(first);
+            strip.Items.Add(second);
+
+            Assert.Same(first, strip.SelectedItems.Add(first));
+            strip.SelectedItems.Add(second);
+
+            Assert.Equal(new[] { second }, strip.SelectedItems.GetValues());
+            Assert.False(first.Selected);
+        }
+
+        [Fact]
         public void SplitterThicknessSetsItsThinSide()
         {
             var strip = new StripControl { Orientation = Orientation.Vertical };

@@ -53,6 +53,9 @@ namespace Cytera.Mesa.Gui.Controls
                     base.ReadOnly = true;
                 else
                     base.ReadOnly = !TextEditable;
+                // The inner text box of a field that is not TextEditable is read-only already and
+                // raises no ReadOnlyChanged, so the button follows ReadOnly here as well.
+                ActionButtonControl.Visible = (value == false);
             }
         }
 
@@ -404,8 +407,11 @@ namespace Cytera.Mesa.Gui.Controls
             // show registers once more.
             if(DropDown.Visible == false)
             {
+                // The drop-down's AfterHideDropDown follows this and no longer reaches the field,
+                // so the field raises its own here, once per hide.
                 UnregisterFromDropDown();
                 HandleAfterHideDropDown();
+                OnAfterHideDropDown(EventArgs.Empty);
             }
         }
     }

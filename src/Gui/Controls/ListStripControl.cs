@@ -2851,9 +2851,9 @@ namespace Cytera.Mesa.Gui.Controls {
 			
 			public override ListStripItem Add(ListStripItem item) {
 				// In single selection, adding an item first clears the current one, so at most one
-				// item is ever selected.
+				// item is ever selected. An item already selected is returned as it is.
 				if (!this._ListStrip.MultiSelect) {
-					if (this.List.Count > 0) {
+					if (this.List.Count > 0 && !this.List.Contains(item)) {
 						this.List.Clear();
 					}
 					return base.Add(item);

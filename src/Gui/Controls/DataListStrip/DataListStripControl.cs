@@ -3,6 +3,7 @@ namespace Cytera.Mesa.Gui.Controls.DataListStrip
 	using System;
 	using System.ComponentModel;
 
+	using Cytera.Mesa.Gui.DataReference;
 	using Cytera.Mesa.Gui.DataReference.Collections;
 
 	/// <summary>
@@ -42,6 +43,10 @@ namespace Cytera.Mesa.Gui.Controls.DataListStrip
 		}
 
 		private DataList _SelectedDataList;
+		/// <summary>
+		/// Set while one side of the selection is copied to the other, so the copy is not echoed.
+		/// </summary>
+		private bool _SynchronizingSelection;
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public DataList SelectedDataList
 		{
@@ -51,7 +56,20 @@ namespace Cytera.Mesa.Gui.Controls.DataListStrip
 			}
 			set
 			{
+				// The list follows the strip's selection, and the strip follows the list.
+				if (_SelectedDataList != null)
+				{
+					_SelectedDataList.InnerList.Inserted -= new DataReferenceListEventHandler(SelectedDataListInnerList_Changed);
+					_SelectedDataList.InnerList.Removed -= new DataReferenceListEventHandler(SelectedDataListInnerList_Changed);
+					_SelectedDataList.InnerList.Cleared -= new EventHandler(SelectedDataListInnerList_Changed);
+				}
 				_SelectedDataList = value;
+				if (_SelectedDataList != null)
+				{
+					_SelectedDataList.InnerList.Inserted += new DataReferenceListEventHandler(SelectedDataListInnerList_Changed);
+					_SelectedDataList.InnerList.Removed += new DataReferenceListEventHandler(SelectedDataListInnerList_Changed);
+					_SelectedDataList.InnerList.Cleared += new EventHandler(SelectedDataListInnerList_Changed);
+				}
 			}
 		}
 		#endregion Properties and Events
@@ -76,6 +94,47 @@ namespace Cytera.Mesa.Gui.Controls.DataListStrip
 				}
 			}
 			base.Dispose(disposing);
+		}
+
+		protected override void OnSelectedIndexChanged(EventArgs e)
+		{
+			if (_SelectedDataList != null && !_SynchronizingSelection)
+			{
+				_SynchronizingSelection = true;
+				try
+				{
+					ListStripItem[] selectedItems = SelectedItems.GetValues();
+					IDataReference[] selectedReferences = new IDataReference[selectedItems.Length];
+					selectedItems.CopyTo(selectedReferences, 0);
+					_SelectedDataList.InnerList.Clear();
+					_SelectedDataList.InnerList.AddRange(selectedReferences);
+				}
+				finally
+				{
+					_SynchronizingSelection = false;
+				}
+			}
+			base.OnSelectedIndexChanged(e);
+		}
+
+		private void SelectedDataListInnerList_Changed(object sender, EventArgs e)
+		{
+			if (_SynchronizingSelection)
+			{
+				return;
+			}
+			_SynchronizingSelection = true;
+			try
+			{
+				foreach (ListStripItem item in Items.GetValues())
+				{
+					item.Selected = _SelectedDataList.InnerList.Contains((IDataReference)item);
+				}
+			}
+			finally
+			{
+				_SynchronizingSelection = false;
+			}
 		}
 		#endregion Methods
 	}
