@@ -171,7 +171,8 @@ int32_t FlashWindowEx(void *info) { return 0; }
 
 /* The clipboard viewer: a thread watches the CLIPBOARD selection's owner through XFixes and posts
  * WM_DRAWCLIPBOARD to the current viewer. Mono sets the owner once per data format, so the
- * notifications that arrive within a tenth of a second are one change, as on Windows. */
+ * notifications that arrive within a tenth of a second are one change, as on Windows. The thread
+ * joins the Mono runtime only while it posts, so the runtime's shutdown never waits for it. */
 #define WM_DRAWCLIPBOARD 0x0308
 static volatile intptr_t clipboard_viewer;
 
@@ -193,7 +194,6 @@ static void *watch_clipboard(void *unused)
     void *args[] = { &viewer, &message, &zero, &zero };
     XEvent event;
     if (!display || !XFixesQueryExtension(display, &event_base, &error_base)) return NULL;
-    mono_thread_attach(mono_get_root_domain());
     XFixesSelectSelectionInput(display, DefaultRootWindow(display), XInternAtom(display, "CLIPBOARD", False),
                                XFixesSetSelectionOwnerNotifyMask);
     for (;;) {
@@ -201,7 +201,11 @@ static void *watch_clipboard(void *unused)
         if (event.type != event_base + XFixesSelectionNotify) continue;
         do usleep(100000); while (drain_events(display));
         viewer = clipboard_viewer;
-        if (viewer) xplatui("PostMessage", 4, args);
+        if (viewer) {
+            MonoThread *thread = mono_thread_attach(mono_get_root_domain());
+            xplatui("PostMessage", 4, args);
+            mono_thread_detach(thread);
+        }
     }
     return NULL;
 }
