@@ -39,16 +39,21 @@ static MonoClass *winforms_class(const char *name)
     return image ? mono_class_from_name(image, "System.Windows.Forms", name) : NULL;
 }
 
-/* Calls a static method of XplatUI and returns its boxed result, or NULL. */
-static MonoObject *xplatui(const char *name, int argc, void **args)
+/* Calls a static method of a System.Windows.Forms class and returns its (boxed) result, or NULL. */
+static MonoObject *call_static(const char *class_name, const char *name, int argc, void **args)
 {
-    MonoClass *klass = winforms_class("XplatUI");
+    MonoClass *klass = winforms_class(class_name);
     MonoMethod *method = klass ? mono_class_get_method_from_name(klass, name, argc) : NULL;
     MonoObject *exception = NULL;
     MonoObject *result;
     if (!method) return NULL;
     result = mono_runtime_invoke(method, NULL, args, &exception);
     return exception ? NULL : result;
+}
+
+static MonoObject *xplatui(const char *name, int argc, void **args)
+{
+    return call_static("XplatUI", name, argc, args);
 }
 
 static intptr_t unbox_intptr(MonoObject *boxed)
@@ -74,18 +79,15 @@ static void reparent_to_root(intptr_t hwnd)
 {
     MonoClass *hwnd_class = winforms_class("Hwnd");
     MonoClass *x11_class = winforms_class("XplatUIX11");
-    MonoMethod *from_handle = hwnd_class ? mono_class_get_method_from_name(hwnd_class, "ObjectFromHandle", 1) : NULL;
     MonoClassField *whole_field, *display_field;
-    MonoObject *exception = NULL, *hwnd_object;
     void *args[] = { &hwnd };
+    MonoObject *hwnd_object = call_static("Hwnd", "ObjectFromHandle", 1, args);
     Display *display = NULL;
     Window whole = 0;
     XWindowAttributes attributes;
     XSetWindowAttributes popup;
 
-    if (!from_handle || !x11_class) return;
-    hwnd_object = mono_runtime_invoke(from_handle, NULL, args, &exception);
-    if (exception || !hwnd_object) return;
+    if (!hwnd_object || !x11_class) return;
     whole_field = mono_class_get_field_from_name(hwnd_class, "whole_window");
     display_field = mono_class_get_field_from_name(x11_class, "DisplayHandle");
     if (!whole_field || !display_field) return;
@@ -110,13 +112,8 @@ intptr_t SetParent(intptr_t child, intptr_t parent)
 /* The managed object of a window handle (Control.FromHandle), or NULL. */
 static MonoObject *control_from_handle(intptr_t hwnd)
 {
-    MonoClass *klass = winforms_class("Control");
-    MonoMethod *method = klass ? mono_class_get_method_from_name(klass, "FromHandle", 1) : NULL;
-    MonoObject *exception = NULL, *control;
     void *args[] = { &hwnd };
-    if (!method) return NULL;
-    control = mono_runtime_invoke(method, NULL, args, &exception);
-    return exception ? NULL : control;
+    return call_static("Control", "FromHandle", 1, args);
 }
 
 /* Maps or unmaps the window, then sets the control's Visible to the shown state, as the
