@@ -216,7 +216,11 @@ namespace Cytera.Mesa.Gui.Controls
 				else
 				{
 					this.SelectedNode = node;
-					this.OnAfterSelect(new TreeViewEventArgs(node, TreeViewAction.ByMouse));
+					if (this.SelectedNode == node)
+					{
+						StopAfterSelectDelayTimer();
+						OnAfterSelectDelay(new TreeViewEventArgs(node, TreeViewAction.ByMouse));
+					}
 				}
 
 				if (this.Activation == NodeActivation.OneClick)
