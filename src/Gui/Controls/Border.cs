@@ -54,6 +54,7 @@ namespace Cytera.Mesa.Gui.Controls
 					// select bounds, which is our goal in this whole song and dance.
 					//
 					// No need to fix -1 pen widths since that is by definition 'thin' anyway.
+					pen.Width = t;
 					int fixo = (t / 2);
 					// Example: thickness 4 at x 0, width 100 gives a rectangle from 2 to 98, so
 					// the pen's stroke of 0 to 100 stays inside the bounds.
@@ -74,9 +75,9 @@ namespace Cytera.Mesa.Gui.Controls
 					pen.Width = leftThickness;
 
 					int lg = x + (leftThickness / 2);
-					// The line runs to height, not y + height, so this is right only when y is 0;
-					// the bottom and right sides add x and y the same way.
-					g.DrawLine(pen, lg, y, lg, height);
+					// The line runs to y + height; the bottom and right sides add x and y the same
+					// way.
+					g.DrawLine(pen, lg, y, lg, y + height);
 				}
 
 				if (bottomThickness != 0)
@@ -102,7 +103,7 @@ namespace Cytera.Mesa.Gui.Controls
 
 					bg = y + bg;
 
-					g.DrawLine(pen, x, bg, width, bg);
+					g.DrawLine(pen, x, bg, x + width, bg);
 				}
 
 				if (rightThickness != 0)
@@ -126,7 +127,7 @@ namespace Cytera.Mesa.Gui.Controls
 
 					rg = x + rg;
 
-					g.DrawLine(pen, rg, y, rg, height);
+					g.DrawLine(pen, rg, y, rg, y + height);
 				}
 
 				if (topThickness != 0)
@@ -134,7 +135,7 @@ namespace Cytera.Mesa.Gui.Controls
 					pen.Width = topThickness;
 
 					int tg = y + (topThickness / 2);
-					g.DrawLine(pen, x, tg, width, tg);
+					g.DrawLine(pen, x, tg, x + width, tg);
 				}
 			}
 		}
