@@ -218,6 +218,11 @@ namespace Cytera.Mesa.Gui.Controls {
 		private StripControl _DestinationStripControl;
 		
 		/// <summary>
+		/// Minimum spring size of the destination strip control while it is resizable.
+		/// </summary>
+		private Size _DestinationMinimumSpringSize = new Size(0, 50);
+		
+		/// <summary>
 		/// Source strip control.
 		/// </summary>
 		private StripControl _SourceStripControl;
@@ -262,7 +267,7 @@ namespace Cytera.Mesa.Gui.Controls {
 			this.SetWidthSpring(_DestinationStripControl, true);
 			this.SetSpringPercentage(_DestinationStripControl, 0.5f);
 			// Make sure the minimum size of the investigate control is reasonable.
-			this.SetMinimumSpringSize(_DestinationStripControl, new Size(0, 50));
+			this.SetMinimumSpringSize(_DestinationStripControl, _DestinationMinimumSpringSize);
 			
 			// Add the splitter control.
 			_SplitterControl = new SplitterControl();
@@ -340,7 +345,7 @@ namespace Cytera.Mesa.Gui.Controls {
 			set { ControlUtils.SetReadOnly(DestinationControl, value); }
 		}
 		
-		public bool SourceControlVisible { get { return SourceControl != null && SourceControl.Visible; } }
+		public bool SourceControlVisible { get { return SourceControl != null && ShowSourceDataButton.Checked; } }
 		
 		public void ShowSourceControl() {
 			if ( SourceControlVisible ) {
@@ -453,7 +458,7 @@ namespace Cytera.Mesa.Gui.Controls {
 			// A size of 0 means no limit here; a fixed destination is pinned to its current height
 			// for both min and max, for example 120 and 120.
 			Size maximumInvestigateControlSpringSize = new Size(0, 0);
-			Size minimumInvestigateControlSpringSize = GetMinimumSpringSize(_DestinationStripControl);
+			Size minimumInvestigateControlSpringSize = _DestinationMinimumSpringSize;
 			if ( !DestinationControlResizable && DestinationControl != null ) {
 				maximumInvestigateControlSpringSize.Height = DestinationControl.Height;
 				minimumInvestigateControlSpringSize.Height = DestinationControl.Height;
