@@ -246,6 +246,10 @@ namespace Cytera.Mesa.Gui.Controls.DataListView
 		protected virtual void RefreshDisplayMainColumn(DataListView dataListView, DataListViewColumnHeader mainColumnHeader, int columnIndex)
 		{
 			IDataDisplayStrategy displayStrategy = mainColumnHeader.DataDisplayStrategy;
+			if (displayStrategy == null)
+			{
+				return;
+			}
 
 			// テキスト更新
 			string newText = displayStrategy.GetText(this);
@@ -311,6 +315,10 @@ namespace Cytera.Mesa.Gui.Controls.DataListView
 		protected virtual void RefreshDisplaySubColumn(DataListView dataListView, DataListViewColumnHeader subColumnHeader, int columnIndex)
 		{
 			IDataDisplayStrategy displayStrategy = subColumnHeader.DataDisplayStrategy;
+			if (displayStrategy == null)
+			{
+				return;
+			}
 
 			// テキスト更新
 			string newText = displayStrategy.GetText(this);
