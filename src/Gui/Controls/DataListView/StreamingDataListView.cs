@@ -60,7 +60,8 @@ namespace Cytera.Mesa.Gui.Controls.DataListView {
 
       // The current primary sort column and order go to the stream factory, so items can arrive in
       // the order the list displays.
-      string primarySortField = AllColumns[DataListViewItemSorter.PrimaryCompareColumnIndex].Name;
+      int primaryIndex = DataListViewItemSorter.PrimaryCompareColumnIndex;
+      string primarySortField = (primaryIndex >= 0 ? AllColumns[primaryIndex].Name : null);
       SortOrder sortOrder = DataListViewItemSorter.SortOrder;
 
       _DataListLoader = new DataListLoader(dataListDescriptor, primarySortField, sortOrder, this);
