@@ -122,9 +122,10 @@ namespace Cytera.Mesa.Gui.Controls
 						_IdTextBox.Text = _Id.ToString();
 					}
 					
+					_LastEdit = LastEdit.Id;
 					ResetDataDisplayItem();
-					// Must follow ResetDataDisplayItem so the rebuilt display item is chosen by
-					// ID.
+					// Set before ResetDataDisplayItem so the rebuilt display item is chosen by
+					// ID, and again after it in case the rebuild changed Text.
 					_LastEdit = LastEdit.Id;
 					OnIdChanged(EventArgs.Empty);
 				}
