@@ -227,6 +227,12 @@ namespace Cytera.Mesa.Gui.Controls.FormView
                             new EventHandler(FormViewModel_DefaultCategoryChanged);
                         _FormViewModel.ElementInfoUpdated -=
                             new FormViewElementRangeEventHandler(FormViewModel_ElementInfoApplied);
+
+                        foreach (IFormViewElement element in _FormViewModel.Elements)
+                        {
+                            UnregisterFromElement(element);
+                            element.WindowStateChanged -= new WindowStateChangedEventHandler(Element_WindowStateChanged);
+                        }
                     }
 
                     _FormViewModel = value;
@@ -264,7 +270,7 @@ namespace Cytera.Mesa.Gui.Controls.FormView
                             // The maximized element is recorded while views are added, so
                             // ReorderElementViews below hides every other view. If several are
                             // maximized, the last one wins.
-                            if (element.WindowState == FormWindowState.Maximized)
+                            if (element.Visible && element.WindowState == FormWindowState.Maximized)
                             {
                                 MaximizedElement = element;
                             }
