@@ -185,9 +185,10 @@ namespace Cytera.Mesa.Gui.Controls
             if (Int32Value == null)
                 return;
 
-            // The sum is not clamped, so value 8 with Increment 5 and Maximum 10 becomes 13; in
-            // the default unchecked context, Int32.MaxValue plus 1 wraps to Int32.MinValue.
-            Int32Value += adjustment;
+            // The sum is clamped to Minimum and Maximum, so value 8 with Increment 5 and Maximum 10
+            // becomes 10; the sum is taken as a long so Int32.MaxValue plus 1 cannot wrap.
+            long sum = (long)Int32Value.Value + adjustment;
+            Int32Value = (int)Math.Max(Minimum, Math.Min(Maximum, sum));
 
             // Collapses the selection to the start of the text after the value changes.
             SelectionLength = 0;
