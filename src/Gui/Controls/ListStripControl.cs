@@ -1971,6 +1971,7 @@ namespace Cytera.Mesa.Gui.Controls {
 				if (keyCode == Keys.Return) {
 					if (this.SelectedItems.Count > 0) {
 						this.OnItemActivate(EventArgs.Empty);
+						eventHandled = true;
 					}
 				}
 				else if (keyCode == Keys.Space) {
@@ -1978,6 +1979,7 @@ namespace Cytera.Mesa.Gui.Controls {
 						this.FocusedItem = this.Items[0];
 					}
 					this.SelectItem(this.FocusedItem);
+					eventHandled = true;
 				}
 			}
 			
@@ -2688,7 +2690,11 @@ namespace Cytera.Mesa.Gui.Controls {
 			public virtual void SetIndex(ListStripItem item, int newIndex) {
 				// The item is taken out through InnerList, which raises no removal events. Only
 				// the insertion at the new index raises events.
+				int oldIndex = this.InnerList.IndexOf(item);
 				this.InnerList.Remove(item);
+				if (oldIndex >= 0 && this == this._ListStrip.Items) {
+					this._ListStrip.UpdateItemIndices(oldIndex, false);
+				}
 				this.List.Insert(newIndex, item);
 			}
 			
