@@ -268,6 +268,17 @@ namespace Cytera.Mesa.Gui.Controls
 			protected override void OnRemoveComplete(int index, object value)
 			{
 				base.OnRemoveComplete(index, value);
+				PageStackControl owner = this._PageStackControl;
+				if (index < owner._SelectedIndex)
+				{
+					owner._SelectedIndex--;
+				}
+				else if (index == owner._SelectedIndex)
+				{
+					((PageStackControl.Page)value).Visible = false;
+					owner._SelectedIndex = -1;
+					owner.SelectedIndex = this.Count > 0 ? Math.Min(index, this.Count - 1) : -1;
+				}
 				this._PageStackControl.OnPageRemoved(new ControlEventArgs((PageStackControl.Page)value));
 			}
 
