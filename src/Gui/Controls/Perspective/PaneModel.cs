@@ -455,6 +455,7 @@ namespace Cytera.Mesa.Gui.Controls.Perspective {
                     ViewModelsCleared(this, EventArgs.Empty);
                 }
                 _PaneModel.ActiveView = null;
+                _PaneModel.UpdateVisibleState();
             }
 
         } // End class ViewModelCollection
