@@ -204,9 +204,12 @@ namespace Cytera.Mesa.Gui.Controls.Perspective {
             _Visible = false;
             _SpringPercentage = 0;
             _Elements = new PaneStripElementCollection();
-            // Only insertion is subscribed; removing or clearing elements does not recompute
-            // visibility or detach the handlers.
+            // Insertion, removal and clearing are subscribed so visibility is recomputed and the
+            // element handlers are attached and detached.
             _Elements.PaneStripElementInserted += new PaneStripElementEventHandler(Elements_PaneStripElementInserted);
+            _Elements.PaneStripElementRemoved += new PaneStripElementEventHandler(Elements_PaneStripElementRemoved);
+            _Elements.PaneStripElementsClearing += new EventHandler(Elements_PaneStripElementsClearing);
+            _Elements.PaneStripElementsCleared += new EventHandler(Elements_PaneStripElementsCleared);
             // Set last, after the collection exists, because it calls UpdateVisibleState which
             // enumerates Elements.
             AutoVisible = true;
@@ -282,6 +285,26 @@ namespace Cytera.Mesa.Gui.Controls.Perspective {
                 ((PaneModel) e.PaneStripElement).WindowStateChanged += new EventHandler(PaneModel_WindowStateChanged);
 
             UpdateVisibleState();
+        }
+
+        private void Elements_PaneStripElementRemoved(object sender, PaneStripElementEventArgs e) {
+            DetachElement(e.PaneStripElement);
+            UpdateVisibleState();
+        }
+
+        private void Elements_PaneStripElementsClearing(object sender, EventArgs e) {
+            foreach (IPaneStripElement paneStripElement in Elements)
+                DetachElement(paneStripElement);
+        }
+
+        private void Elements_PaneStripElementsCleared(object sender, EventArgs e) {
+            UpdateVisibleState();
+        }
+
+        private void DetachElement(IPaneStripElement paneStripElement) {
+            paneStripElement.VisibleChanged -= new EventHandler(Element_VisibleChanged);
+            if ( paneStripElement is PaneModel )
+                ((PaneModel) paneStripElement).WindowStateChanged -= new EventHandler(PaneModel_WindowStateChanged);
         }
 
         private void Element_VisibleChanged(object sender, EventArgs e) {
