@@ -234,8 +234,8 @@ namespace Cytera.Mesa.Gui.Controls.Perspective {
 
 		protected override void OnFormClosed(FormClosedEventArgs e) {
 			// Every view in the active perspective is told the window closed before the base close
-			// handling runs; this assumes a perspective is set.
-			ViewModel[] views = ActivePerspectiveModel.AllViews;
+			// handling runs; no view is told when no perspective is set.
+			ViewModel[] views = ActivePerspectiveModel != null ? ActivePerspectiveModel.AllViews : new ViewModel[0];
 			foreach (ViewModel v in views) {
 				v.WindowClosed();
 			}
