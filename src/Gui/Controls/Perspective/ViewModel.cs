@@ -259,11 +259,12 @@ namespace Cytera.Mesa.Gui.Controls.Perspective
 			{
 				if ( _Modified != value )
 				{
-					// The decorated title gets an event too, but the decorated short title does
-					// not, so short-title listeners are not told when the modified marker changes.
+					// Both decorated titles get an event too, since the modified marker appears
+					// in each.
 					_Modified = value;
 					OnModifiedChanged( EventArgs.Empty );
 					OnTitleWithStatusIndicatorsChanged( EventArgs.Empty );
+					OnShortTitleWithStatusIndicatorsChanged( EventArgs.Empty );
 				}
 			}
 		}
@@ -282,11 +283,11 @@ namespace Cytera.Mesa.Gui.Controls.Perspective
 			{
 				if ( _ReadOnly != value )
 				{
-					// As with Modified, only the full decorated title is announced as changed, not
-					// the short one.
+					// As with Modified, both decorated titles are announced as changed.
 					_ReadOnly = value;
 					OnReadOnlyChanged( EventArgs.Empty );
 					OnTitleWithStatusIndicatorsChanged( EventArgs.Empty );
+					OnShortTitleWithStatusIndicatorsChanged( EventArgs.Empty );
 				}
 			}
 		}
