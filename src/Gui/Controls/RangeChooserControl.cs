@@ -249,8 +249,12 @@ namespace Cytera.Mesa.Gui.Controls
 		{
 			base.OnEnter(e);
 			// Entering the strip hands focus to the start chooser, since the strip itself cannot
-			// take focus.
-			StartChooserControl.Focus();
+			// take focus, unless the end chooser is the one being entered.
+			IContainerControl container = GetContainerControl();
+			Control active = container != null ? container.ActiveControl : null;
+			if (!EndChooserControl.ContainsFocus
+				&& (active == null || (active != EndChooserControl && !EndChooserControl.Contains(active))))
+				StartChooserControl.Focus();
 		}
 
 		protected override void OnGotFocus(EventArgs e)
