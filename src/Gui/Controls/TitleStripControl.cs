@@ -263,6 +263,7 @@ namespace Cytera.Mesa.Gui.Controls
 				if (_ActiveFont != value)
 				{
 					_ActiveFont = value;
+					UpdateTitleFont();
 					Refresh();
 					OnActiveFontChanged(EventArgs.Empty);
 				}
