@@ -496,7 +496,7 @@ namespace Cytera.Mesa.Gui.Controls
 			
 			// The tip is only reset when text or title changes; resetting on every move would
 			// restart its delay.
-			if (virtualControlText != controlText || virtualControlTitle != controlTitle)
+			if ((virtualControlText ?? "") != (controlText ?? "") || (virtualControlTitle ?? "") != (controlTitle ?? ""))
 			{
 				// Balloon mode is switched off while text is set and then restored to the wanted
 				// style.
