@@ -125,7 +125,7 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
 
       AddRangeInternal(dataReferences);
 
-      if (Inserted != null) {
+      if (dataReferences.Length > 0) {
         for (int i = 0; i < dataReferences.Length; i++) {
           IDataReference dataReference = dataReferences[i];
           int index = start + i;
@@ -206,6 +206,7 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
         }
       } catch (Exception e) {
         Console.WriteLine(e);
+        throw;
       }
     }
 
@@ -242,7 +243,7 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
       Dictionary<IDataReference, int> indexLookup = null;
 
       if (IncludeIndexInRemoveRangeEvents) {
-        if (Removing != null || Removed != null) {
+        if (dataReferences.Length > 0) {
           // Indexes are captured before removal; a reference not in the list maps to -1, and
           // duplicates share one entry.
           indexLookup = new Dictionary<IDataReference, int>(dataReferences.Length);
@@ -269,7 +270,7 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
 
       #region Fire Removed Event
 
-      if (Removed != null) {
+      if (dataReferences.Length > 0) {
         for (int i = 0; i < dataReferences.Length; i++) {
           IDataReference dataReference = dataReferences[i];
           int index = IncludeIndexInRemoveRangeEvents ? indexLookup[dataReference] : -1;
