@@ -61,8 +61,8 @@ namespace Cytera.Mesa.Gui {
 					TypeConverter keysConverter = TypeDescriptor.GetConverter(typeof(Keys));
 					string keyChordString = (string) value;
 					// Splits on the comma alone and trims each part, so "A,B" and "A, B" both
-					// parse. An empty string gives one empty part for the Keys converter.
-					string[] keysStrings = keyChordString.Split(SEPARATOR);
+					// parse. An empty string gives an empty chord.
+					string[] keysStrings = keyChordString.Trim().Length == 0 ? new string[0] : keyChordString.Split(SEPARATOR);
 					foreach ( string keysString in keysStrings ) {
 						Keys keys = (Keys) keysConverter.ConvertFromString(context, culture, keysString.Trim());
 						keyChord.KeyList.Add(keys);
