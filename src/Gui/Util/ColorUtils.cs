@@ -44,7 +44,7 @@ namespace Cytera.Mesa.Gui.Util
 
 		/// <summary>
 		/// The factor multiplies luminance, so 1.2 lightens by 20 percent and 0.8 darkens; the
-		/// result is clamped to 0..255 before the call.
+		/// result is clamped to 0..240 before the call.
 		/// </summary>
 		public static Color AdjustColorLightness(Color sourceColor, float adjustmentPercentage)
 		{
@@ -55,7 +55,7 @@ namespace Cytera.Mesa.Gui.Util
 				out hue, out luminance, out saturation);
 			float temp = luminance * adjustmentPercentage;
 			temp = Math.Max(0, temp);
-			temp = Math.Min(255, temp);
+			temp = Math.Min(240, temp);
 			
 			int result = ColorHLSToRGB(hue, (short) temp, saturation);
 
