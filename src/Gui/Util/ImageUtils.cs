@@ -101,17 +101,25 @@ namespace Cytera.Mesa.Gui.Util
 
 		public static Image LoadImageResource(Assembly assembly, string imageResourceName) {
 			Stream s = assembly.GetManifestResourceStream(imageResourceName);
-			// GDI+ needs the source stream to stay open while the image is alive, yet this method
-			// closes it straight after loading. A resource name that is not found gives a null
-			// stream, and FromStream then throws.
-			Image img = Image.FromStream(s);
+			// GDI+ needs the source stream to stay open while the image is alive, so the image is
+			// loaded from an in-memory copy that stays with it. A resource name that is not found
+			// gives a null stream, and FromStream then throws.
+			Image img = Image.FromStream(CopyToMemory(s));
 			s.Close();
 			return img;
 		}
 
+		private static MemoryStream CopyToMemory(Stream s) {
+			if (s == null) return null;
+			MemoryStream ms = new MemoryStream();
+			s.CopyTo(ms);
+			ms.Position = 0;
+			return ms;
+		}
+
 		public static Image LoadImageResource(Type type, string imageResourceName) {
 			Stream s = type.Assembly.GetManifestResourceStream(type, imageResourceName);
-			Image img = Image.FromStream(s);
+			Image img = Image.FromStream(CopyToMemory(s));
 			s.Close();
 			return img;
 		}
