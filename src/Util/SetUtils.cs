@@ -106,8 +106,7 @@ namespace Cytera.Mesa.Util {
 			IDictionary bcache = new Hashtable(bCount + 1);
 
 			foreach (object o in a) {
-				// Duplicates inside a collapse to one key, but the count checks below still use
-				// the raw counts of a and b.
+				// Duplicates inside a collapse to one key.
 				acache[o] = o;
 			}
 			foreach (object o in b) {
@@ -128,8 +127,8 @@ namespace Cytera.Mesa.Util {
 				int bOnlyCount = bOnlyList.Count;
 				int intersectionCount = intersectionList.Count;
 
-				// Simple check, if each collection has the same number of items, are they equal
-				if (intersectionCount == aCount && intersectionCount == bCount) return SetComparison.Equal;
+				// Simple check, if neither collection has items the other lacks, they are equal
+				if (aOnlyCount == 0 && bOnlyCount == 0) return SetComparison.Equal;
 
 				if (aOnlyCount == 0 && bOnlyCount > 0) return new SetComparison(SetComparisonType.ASubsetOfB, (ICollection)aOnlyList, (ICollection)bOnlyList);
 				if (aOnlyCount > 0 && bOnlyCount == 0) return new SetComparison(SetComparisonType.BSubsetOfA, (ICollection)aOnlyList, (ICollection)bOnlyList);
