@@ -39,7 +39,12 @@ namespace Cytera.Mesa.Util
 			// Searches the entry assembly and then, depth first, every assembly it references,
 			// transitively. typeName must be namespace-qualified with no assembly part.
 			// GetEntryAssembly can be null when there is no managed entry point.
-			return FindType(typeName, Assembly.GetEntryAssembly(), new Hashtable());
+			Assembly entryAssembly = Assembly.GetEntryAssembly();
+			if (entryAssembly == null)
+			{
+				return null;
+			}
+			return FindType(typeName, entryAssembly, new Hashtable());
 		}
 
 		private static Type FindType(string typeName, Assembly assembly, Hashtable searchedAssemblies)
