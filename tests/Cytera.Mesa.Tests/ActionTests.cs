@@ -251,6 +251,7 @@ namespace Cytera.Mesa.Tests
 
             Assert.Equal(new KeyChord(new[] { Keys.Control | Keys.K, Keys.C }), chord);
             Assert.Equal(chord, converter.ConvertFromString(chord.ToString()));
+            Assert.Empty((KeyChord)converter.ConvertFromString(new KeyChord().ToString()));
         }
     }
 }

@@ -151,6 +151,13 @@ namespace Cytera.Mesa.Tests
             Assert.Equal("Other", generator.GenerateUniqueName("Other", (name, args) => !taken.Contains(name)));
         }
 
+        [Fact]
+        public void CompareSetsLooksPastDuplicates()
+        {
+            Assert.Equal(SetUtils.SetComparisonType.BSubsetOfA, SetUtils.CompareSets(new[] { "x", "y" }, new[] { "x", "x" }).Type);
+            Assert.Equal(SetUtils.SetComparisonType.Equal, SetUtils.CompareSets(new[] { "x", "x", "y" }, new[] { "x", "y" }).Type);
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void InitLogger(string path)
         {

@@ -132,6 +132,21 @@ namespace Cytera.Mesa.Tests
         }
 
         [Fact]
+        public void ReferenceListTracksRangesWithNoHandlers()
+        {
+            var list = new DefaultDataReferenceList();
+            var references = new[] { new DataReference("a"), new DataReference("b"), new DataReference("c") };
+            var disposed = new HashSet<object>();
+            foreach (DataReference reference in references) reference.Disposed += (s, e) => disposed.Add(s);
+            list.AddRange(references);
+
+            references[0].Dispose();
+            Assert.Equal(new object[] { references[1], references[2] }, list.Cast<object>().ToArray());
+            list.RemoveRange(new IDataReference[] { references[1], references[2] });
+            Assert.Equal(3, disposed.Count);
+        }
+
+        [Fact]
         public void DataListStripSelectionAndSelectedDataListFollowEachOther()
         {
             var strip = new DataListStripControl();
@@ -227,6 +242,12 @@ namespace Cytera.Mesa.Tests
                 Assert.Equal(rows[6].Size.ToString(), listView.Items[6].SubItems[1].Text);
                 Assert.Equal(new object[] { rows[6] }, listView.SelectedDataList.Cast<object>().ToArray());
                 Assert.True(listView.Items[6].Selected);
+
+                ended = null;
+                listView.DataListViewItemSorter.Reset();
+                listView.StartLoad(new FolderDescriptor(new Folder { Rows = rows }, null));
+                WaitFor(() => ended != null);
+                Assert.Equal(10, listView.DataList.Count);
             }
         }
 
@@ -246,10 +267,16 @@ namespace Cytera.Mesa.Tests
                 listView.ClickColumn(2);
                 Assert.Equal(rows.OrderBy(r => r.Date).ToArray(), listView.Items.Cast<DataListViewItem>().Select(i => i.Data).ToArray());
 
-                listView.AllColumns.Add(new DataListViewColumnHeader(null, null) { Name = "none" });
+                var none = new DataListViewColumnHeader(null, null) { Name = "none" };
+                listView.AllColumns.Add(none);
                 listView.DataListViewItemSorter.PrimaryCompareColumnIndex = 3;
                 listView.SortData();
                 Assert.Equal(5, listView.Items.Count);
+
+                listView.SetColumnVisiblility(none, true);
+                listView.DataList.Add(new Row { Name = "extra" });
+                Assert.Equal(6, listView.Items.Count);
+                Assert.Equal(4, listView.Items[5].SubItems.Count);
             }
         }
 

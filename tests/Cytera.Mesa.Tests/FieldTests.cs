@@ -253,6 +253,11 @@ namespace Cytera.Mesa.Tests
                 Assert.Null(field.Int32Value);
                 field.Text = "3";
                 Assert.Equal(3, field.Int32Value);
+
+                field.Maximum = 10;
+                field.Int32Value = 8;
+                SendMessage(field.InnerTextBox.Handle, 0x100, (IntPtr)(int)Keys.Up, IntPtr.Zero);
+                Assert.Equal(10, field.Int32Value);
             }
         }
 

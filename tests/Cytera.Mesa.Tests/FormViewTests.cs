@@ -28,7 +28,7 @@ namespace Cytera.Mesa.Tests
         /// <summary>The caller's editor: the text of a TextControl.</summary>
         internal class TextEditorPlugin : AbstractTextEditorPlugin
         {
-            public TextEditorPlugin(TextControl textControl) : base(textControl) { }
+            public TextEditorPlugin(TextControl textControl, Control maximizedEditor = null) : base(textControl, null, maximizedEditor) { }
             public override void SetEditorValue(object value) { TextControl.Text = (string)value; }
             public override object GetEditorValue() { return TextControl.Text; }
         }
@@ -205,6 +205,25 @@ namespace Cytera.Mesa.Tests
                 form.View.FormViewModel = form.Model;
                 Application.DoEvents();
                 Assert.Equal(new[] { "[Where]", "City", "[Who]" }, form.Order());
+            }
+        }
+
+        [Fact]
+        public void ReassignedModelLaysOutOnlyItsShownElements()
+        {
+            using (var form = new Form1())
+            {
+                var hidden = new PluggableFormViewElement(new ReflectionDataPlugin(new DataReference(form.Person), "Phone"),
+                    new TextEditorPlugin(new TextControl(), new TextBox()), null) { Visible = false, WindowState = FormWindowState.Maximized };
+                form.Model.Elements.Add(hidden);
+                form.View.FormViewModel = null;
+                form.View.FormViewModel = form.Model;
+                Application.DoEvents();
+                Assert.Equal(new[] { "[Where]", "City", "[Who]", "Name", "Phone" }, form.Order());
+
+                form.View.FormViewModel = new FormViewModel();
+                hidden.Visible = true;
+                Assert.Empty(form.Panel.Controls);
             }
         }
 

@@ -143,6 +143,48 @@ namespace Cytera.Mesa.Tests
         }
 
         [Fact]
+        public void PanesAndStripsHideOnceEmptied()
+        {
+            using (var window = new Window())
+            {
+                window.Open("Tree", Left);
+                Assert.True(window.LeftPane.Visible);
+                window.LeftPane.Views.Clear();
+                Assert.False(window.LeftPane.Visible);
+            }
+
+            var strip = new PaneStripModel(Orientation.Vertical);
+            var document = new PaneModel(Main);
+            strip.Elements.Add(document);
+            Assert.True(strip.Visible);
+            strip.Elements.Remove(document);
+            Assert.False(strip.Visible);
+        }
+
+        [Fact]
+        public void StatusChangesRetitleTheShortTitle()
+        {
+            var viewModel = new ViewModel(CreateView("Doc", Main));
+            int changes = 0;
+            viewModel.ShortTitleWithStatusIndicatorsChanged += (s, e) => changes++;
+            viewModel.Modified = true;
+            viewModel.ReadOnly = true;
+            Assert.Equal(2, changes);
+        }
+
+        [Fact]
+        public void WindowWithoutPerspectiveCloses()
+        {
+            var form = new PerspectiveWindow(new CallerPerspectiveControl(new TextViewControlFactory()), null, null);
+            bool closed = false;
+            form.FormClosed += (s, e) => closed = true;
+            form.Show();
+            Application.DoEvents();
+            form.Close();
+            Assert.True(closed);
+        }
+
+        [Fact]
         public void ClosingAViewCanBeCancelled()
         {
             using (var window = new Window())

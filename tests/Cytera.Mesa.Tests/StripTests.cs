@@ -111,6 +111,48 @@ namespace Cytera.Mesa.Tests
         }
 
         [Fact]
+        public void MovedListStripItemsKeepTheirIndices()
+        {
+            var strip = new ListStripControl();
+            ListStripItem[] items = { new ListStripItem("a"), new ListStripItem("b"), new ListStripItem("c"), new ListStripItem("d") };
+            strip.Items.AddRange(items);
+
+            strip.Items.SetIndex(items[1], 2);
+
+            Assert.Equal(new[] { "a", "c", "b", "d" }, Array.ConvertAll(strip.Items.GetValues(), i => i.Text));
+            Assert.Equal(new[] { 0, 1, 2, 3 }, Array.ConvertAll(strip.Items.GetValues(), i => i.Index));
+        }
+
+        [Fact]
+        public void PageStackKeepsShowingAPageWhenPagesAreRemoved()
+        {
+            var stack = new PageStackControl();
+            var pages = new[] { new PageStackControl.Page(), new PageStackControl.Page(), new PageStackControl.Page() };
+            foreach (PageStackControl.Page page in pages) stack.Pages.Add(page);
+            stack.SelectedIndex = 2;
+
+            stack.Pages.Remove(pages[0]);
+            Assert.Same(pages[2], stack.SelectedPage);
+            stack.Pages.Remove(pages[2]);
+            Assert.Same(pages[1], stack.SelectedPage);
+        }
+
+        [Fact]
+        public void BorderIsPaintedAtItsThicknessAndOrigin()
+        {
+            using (var bitmap = new Bitmap(20, 40))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            using (var pen = new Pen(Color.Red))
+            {
+                new Border(4, Color.Red).Paint(g, pen, new Rectangle(0, 0, 20, 20));
+                new Border(2, 0, 0, 0, Color.Red).Paint(g, pen, new Rectangle(0, 20, 20, 20));
+
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(0, 10).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(1, 30).ToArgb());
+            }
+        }
+
+        [Fact]
         public void SplitterThicknessSetsItsThinSide()
         {
             var strip = new StripControl { Orientation = Orientation.Vertical };
