@@ -672,7 +672,7 @@ namespace Cytera.Mesa.Gui.Controls
 	
 		protected override void OnFontChanged(EventArgs e)
 		{
-			// The old default is captured before it is disposed so line 618 can tell whether
+			// The old default is captured before it is disposed so the check below can tell whether
 			// ActiveFont still points at it.
 			Font defaultActiveFont = _DefaultActiveFont;
 			
