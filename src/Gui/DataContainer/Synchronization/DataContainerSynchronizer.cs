@@ -61,15 +61,7 @@ namespace Cytera.Mesa.Gui.DataContainer.Synchronization
 			{
 				// Sources without get-all support are never reloaded; the container then only
 				// follows individual add, remove and clear events.
-				_ApplyingDataSourceChangeCount++;
-				try
-				{
-					DataContainer.Data = DataSource.GetAllData();
-				}
-				finally
-				{
-					_ApplyingDataSourceChangeCount--;
-				}
+				ApplyDataSourceChange(delegate { DataContainer.Data = DataSource.GetAllData(); });
 			}
 		}
 
@@ -137,49 +129,33 @@ namespace Cytera.Mesa.Gui.DataContainer.Synchronization
 
 		private void DataSource_DataAdded(object sender, DataSourceEventArgs e)
 		{
-			_ApplyingDataSourceChangeCount++;
-			try
-			{
-				DataSourceDataAdded(e);
-			}
-			finally
-			{
-				_ApplyingDataSourceChangeCount--;
-			}
+			ApplyDataSourceChange(delegate { DataSourceDataAdded(e); });
 		}
 
 		private void DataSource_DataRemoved(object sender, DataSourceEventArgs e)
 		{
-			_ApplyingDataSourceChangeCount++;
-			try
-			{
-				DataSourceDataRemoved(e);
-			}
-			finally
-			{
-				_ApplyingDataSourceChangeCount--;
-			}
+			ApplyDataSourceChange(delegate { DataSourceDataRemoved(e); });
 		}
 
 		private void DataSource_DataMoved(object sender, DataSourceEventArgs e)
 		{
-			_ApplyingDataSourceChangeCount++;
-			try
-			{
-				DataSourceDataMoved(e);
-			}
-			finally
-			{
-				_ApplyingDataSourceChangeCount--;
-			}
+			ApplyDataSourceChange(delegate { DataSourceDataMoved(e); });
 		}
 
 		private void DataSource_DataCleared(object sender, EventArgs e)
 		{
+			ApplyDataSourceChange(delegate { DataSourceDataCleared(e); });
+		}
+
+		/// <summary>
+		/// Runs a change that comes from the data source with ApplyingDataSourceChange set.
+		/// </summary>
+		private void ApplyDataSourceChange(System.Action apply)
+		{
 			_ApplyingDataSourceChangeCount++;
 			try
 			{
-				DataSourceDataCleared(e);
+				apply();
 			}
 			finally
 			{
