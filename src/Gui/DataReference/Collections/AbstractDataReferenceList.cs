@@ -125,13 +125,11 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
 
       AddRangeInternal(dataReferences);
 
-      if (dataReferences.Length > 0) {
-        for (int i = 0; i < dataReferences.Length; i++) {
-          IDataReference dataReference = dataReferences[i];
-          int index = start + i;
-          bool lastDataReference = (i == dataReferences.Length - 1);
-          OnInserted(new DataReferenceListEventArgs(dataReference, index, lastDataReference));
-        }
+      for (int i = 0; i < dataReferences.Length; i++) {
+        IDataReference dataReference = dataReferences[i];
+        int index = start + i;
+        bool lastDataReference = (i == dataReferences.Length - 1);
+        OnInserted(new DataReferenceListEventArgs(dataReference, index, lastDataReference));
       }
     }
 
@@ -243,13 +241,11 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
       Dictionary<IDataReference, int> indexLookup = null;
 
       if (IncludeIndexInRemoveRangeEvents) {
-        if (dataReferences.Length > 0) {
-          // Indexes are captured before removal; a reference not in the list maps to -1, and
-          // duplicates share one entry.
-          indexLookup = new Dictionary<IDataReference, int>(dataReferences.Length);
-          foreach (IDataReference d in dataReferences) {
-            indexLookup[d] = this.IndexOf(d);
-          }
+        // Indexes are captured before removal; a reference not in the list maps to -1, and
+        // duplicates share one entry.
+        indexLookup = new Dictionary<IDataReference, int>(dataReferences.Length);
+        foreach (IDataReference d in dataReferences) {
+          indexLookup[d] = this.IndexOf(d);
         }
       }
 
@@ -270,13 +266,11 @@ namespace Cytera.Mesa.Gui.DataReference.Collections {
 
       #region Fire Removed Event
 
-      if (dataReferences.Length > 0) {
-        for (int i = 0; i < dataReferences.Length; i++) {
-          IDataReference dataReference = dataReferences[i];
-          int index = IncludeIndexInRemoveRangeEvents ? indexLookup[dataReference] : -1;
-          bool lastDataReference = (i == dataReferences.Length - 1);
-          OnRemoved(new DataReferenceListEventArgs(dataReference, index, lastDataReference));
-        }
+      for (int i = 0; i < dataReferences.Length; i++) {
+        IDataReference dataReference = dataReferences[i];
+        int index = IncludeIndexInRemoveRangeEvents ? indexLookup[dataReference] : -1;
+        bool lastDataReference = (i == dataReferences.Length - 1);
+        OnRemoved(new DataReferenceListEventArgs(dataReference, index, lastDataReference));
       }
 
       #endregion
