@@ -168,8 +168,8 @@ int32_t FlashWindowEx(void *info) { return 0; }
 
 /* The clipboard viewer: a thread watches the CLIPBOARD selection's owner through XFixes and posts
  * WM_DRAWCLIPBOARD to the current viewer. Mono sets the owner once per data format, so the
- * notifications that arrive within a tenth of a second are one change, as on Windows. The thread
- * joins the Mono runtime only while it posts, so the runtime's shutdown never waits for it. */
+ * notifications that arrive within a tenth of a second are one change, as on Windows. The watcher
+ * never joins the Mono runtime, so the runtime's shutdown never waits for it. */
 #define WM_DRAWCLIPBOARD 0x0308
 static volatile intptr_t clipboard_viewer;
 
@@ -182,6 +182,16 @@ static int drain_events(Display *display)
     return any;
 }
 
+/* Posts from a thread of its own: a thread that has joined the runtime stays in the collector's
+ * list until it ends, and the collector could not stop the watcher while it waits on X. */
+static void *post_clipboard_change(void *args)
+{
+    MonoThread *thread = mono_thread_attach(mono_get_root_domain());
+    xplatui("PostMessage", 4, (void **)args);
+    mono_thread_detach(thread);
+    return NULL;
+}
+
 static void *watch_clipboard(void *unused)
 {
     Display *display = XOpenDisplay(NULL);
@@ -189,6 +199,7 @@ static void *watch_clipboard(void *unused)
     int32_t message = WM_DRAWCLIPBOARD;
     intptr_t viewer, zero = 0;
     void *args[] = { &viewer, &message, &zero, &zero };
+    pthread_t poster;
     XEvent event;
     if (!display || !XFixesQueryExtension(display, &event_base, &error_base)) return NULL;
     XFixesSelectSelectionInput(display, DefaultRootWindow(display), XInternAtom(display, "CLIPBOARD", False),
@@ -198,11 +209,7 @@ static void *watch_clipboard(void *unused)
         if (event.type != event_base + XFixesSelectionNotify) continue;
         do usleep(100000); while (drain_events(display));
         viewer = clipboard_viewer;
-        if (viewer) {
-            MonoThread *thread = mono_thread_attach(mono_get_root_domain());
-            xplatui("PostMessage", 4, args);
-            mono_thread_detach(thread);
-        }
+        if (viewer && pthread_create(&poster, NULL, post_clipboard_change, args) == 0) pthread_join(poster, NULL);
     }
     return NULL;
 }
