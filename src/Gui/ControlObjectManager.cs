@@ -15,8 +15,8 @@ namespace Cytera.Mesa.Gui {
     #region Public Methods
 
     /// <summary>
-    /// Walks up from control and returns the first non-null entry. The climb stops on reaching a
-    /// Form, so a Form's entry is checked only when the Form itself is passed.
+    /// Walks up from control and returns the first non-null entry. The climb stops after checking
+    /// the first Form on the way, the root of the visible tree.
     /// </summary>
     public T FindObject(Control control) {
       while (control != null) {
@@ -25,14 +25,14 @@ namespace Cytera.Mesa.Gui {
           return target;
         }
 
-        // It's not in the dictionary, so we go up to our parent.
-        control = control.Parent;
-
         // In general, there's no way that a control's reference can go
         // above a Form...it's the root of the visible tree.
         if (control is Form) {
           break;
         }
+
+        // It's not in the dictionary, so we go up to our parent.
+        control = control.Parent;
       }
 
       return default(T);

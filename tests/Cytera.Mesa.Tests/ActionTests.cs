@@ -100,6 +100,12 @@ namespace Cytera.Mesa.Tests
                 Assert.Equal(1, performed);
                 Assert.Single(strategy.Requests);
                 Assert.Null(ActionScopeManager.Instance.FindActionScope(new Panel()));
+                using (var form = new Form())
+                {
+                    form.Controls.Add(new Panel());
+                    ActionScopeManager.Instance[form] = scope;
+                    Assert.Same(scope, ActionScopeManager.Instance.FindActionScope(form.Controls[0]));
+                }
             }
         }
 

@@ -27,7 +27,7 @@ namespace Cytera.Mesa.Gui.Action {
     #region Public Methods
 
     /// <summary>
-    /// Null when neither the control nor an ancestor below its Form has a scope.
+    /// Null when neither the control nor an ancestor up to its Form has a scope.
     /// </summary>
     public ActionScope FindActionScope(Control control) {
       return FindObject(control);
