@@ -41,15 +41,18 @@ namespace Cytera.Mesa.Tests
         public void TextControlShowsDataThroughItsFactory()
         {
             var textControl = new TextControl { DataDisplayItemFactory = TextFactory() };
-            int changes = 0;
+            int changes = 0, iconShown = 0;
             textControl.DataChanged += (s, e) => changes++;
+            textControl.IconVisibleChanged += (s, e) => iconShown++;
             using (ShowOnForm(textControl))
             {
                 textControl.Data = 42;
+                textControl.IconVisible = true;
 
                 Assert.Equal("42", textControl.Text);
                 Assert.Equal(42, textControl.Data);
                 Assert.Equal(1, changes);
+                Assert.Equal(1, iconShown);
             }
             Assert.Null(new TextControl { Text = "no factory" }.Data);
         }
